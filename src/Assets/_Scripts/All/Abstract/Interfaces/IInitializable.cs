@@ -1,0 +1,7 @@
+namespace Assets._Scripts.All.Abstract.Interfaces
+{
+    public interface IInitializable
+    {
+        void Init();
+    }
+}

@@ -1,0 +1,8 @@
+namespace Assets._Scripts.All.Abstract.Interfaces
+{
+    public interface IPauseble
+    {
+        void Pause();
+        void Restore();
+    }
+}

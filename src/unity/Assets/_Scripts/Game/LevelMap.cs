@@ -1,0 +1,10 @@
+using UnityEngine;
+
+namespace Assets._Scripts.Game
+{
+    class LevelMap : MonoBehaviour
+    {
+        public Renderer GroundRenderer;
+
+    }
+}
