@@ -26,7 +26,7 @@ namespace Assets._Scripts.Game.AttackObjects
 
         public Vector2 RandomExtends = new Vector2(0.3f, 0.3f);
 
-        protected override string AditiveFormat => "Mage{0}|#FFAD3A|52";
+        protected override string AditiveFormat => "Magic{0}|#FFAD3A|52";
 
         private Tweener _tweener;
 

@@ -1,7 +1,6 @@
 using System.Linq;
 using Assets._Scripts.All.Abstract.Interfaces;
 using DG.Tweening;
-using Save;
 using UnityEngine;
 using UnityEngine.UI;
 using Button = UnityEngine.UI.Button;
@@ -150,7 +149,7 @@ namespace Assets._Scripts.Game.UI
 
             SkillPopup.SkillUp = null;
             Save.Instance.Pts += Save.Instance.PlayerSkills.Sum(skill => skill.Level) - 1;
-            foreach (Skill skill in Save.Instance.PlayerSkills)
+            foreach (Save.Skill skill in Save.Instance.PlayerSkills)
             {
                 skill.Level = 0;
             }

@@ -3,7 +3,6 @@ using System.Linq;
 using Assets._Scripts.All;
 using Assets._Scripts.All.Abstract.Interfaces;
 using DG.Tweening;
-using Save;
 using UnityEngine;
 using UnityEngine.UI;
 

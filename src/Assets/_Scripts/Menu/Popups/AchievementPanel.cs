@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Assets._Scripts.All.Abstract.ExtensionClasses;
 using Assets._Scripts.All.Abstract.Interfaces;
 using DG.Tweening;
 using UnityEngine;
@@ -395,7 +394,7 @@ namespace Assets._Scripts.Menu
 			}
 		}
 
-		public static void RegistrateDeath(EnemyClass enemyClass, bool isArrow, bool isFizSkill, bool isMagicSkill)
+		public static void RegistrateDeath(EnemyClass enemyClass, bool isArrow = false, bool isFizSkill = false, bool isMagicSkill = true)
 		{
 			KilledEnemy++;
 

@@ -1,7 +1,6 @@
 using System;
 using Assets._Scripts.Game.AttackObjects;
 using Assets._Scripts.Game.Enemies;
-using Assets._Scripts.Game.Items;
 using UnityEngine;
 
 namespace Assets._Scripts.Game
