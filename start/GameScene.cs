@@ -37,18 +37,20 @@ namespace Start
             ("Golem", "MeleeFighter", 300, 0.5f, 20, 0, 1.6f, 2.0f, null),
         };
 
-        // The player's attack objects: class, area size of its untagged collider child(ren), serialised settings.
-        private static readonly (string Class, float Area, (string, object)[] Fields)[] Attacks =
+        // The player's attack objects: class, size of the area collider on its untagged child(ren) (none for arrows),
+        // its particle fields (a name ending in Prefab is a prefab) and other serialised settings.
+        private static readonly (string Class, float Area, string Particles, (string, object)[] Fields)[] Attacks =
         {
-            ("Arrow", 0, new (string, object)[0]),
-            ("HotshotArrow", 0, new (string, object)[0]),
-            ("SpikeAttack", 1.5f, new (string, object)[] { ("TrapDeltaTime", 1f) }),
-            ("IgniteArrack", 2.5f, new (string, object)[] { ("Extends", new Vector2(3, 6)), ("Duration", 0.5f), ("Delay", 0.5f) }),
-            ("LightningAttack", 2f, new (string, object)[] { ("Extends", new Vector2(0, 6)), ("Duration", 0.3f), ("Delay", 0.2f) }),
-            ("ThunderstormAttack", 4f, new (string, object)[0]),
-            ("CurseAttack", 3f, new (string, object)[] { ("PoisonDeltaTime", 1f) }),
-            ("ForceWaveAttack", 3f, new (string, object)[0]),
-            ("RootsAttack", 3f, new (string, object)[0]),
+            ("Arrow", 0, "_particle", new (string, object)[0]),
+            ("HotshotArrow", 0, "_particle", new (string, object)[0]),
+            ("SpikeAttack", 1.5f, "", new (string, object)[] { ("TrapDeltaTime", 1f) }),
+            ("IgniteArrack", 2.5f, "IgniteEffect IgniteMeteor", new (string, object)[] { ("Extends", new Vector2(3, 6)), ("Duration", 0.5f), ("Delay", 0.5f) }),
+            ("LightningAttack", 2f, "LightningEffect LightningMeteor CollateralDamagePrefab",
+                new (string, object)[] { ("Extends", new Vector2(0, 6)), ("Duration", 0.3f), ("Delay", 0.2f) }),
+            ("ThunderstormAttack", 4f, "ThunderstormEffect", new (string, object)[0]),
+            ("CurseAttack", 3f, "CurseEffect", new (string, object)[] { ("PoisonDeltaTime", 1f) }),
+            ("ForceWaveAttack", 3f, "ForceWaveEffect", new (string, object)[0]),
+            ("RootsAttack", 3f, "RootsPrefab", new (string, object)[0]),
         };
 
         private static readonly AnimationCurve Curve = new AnimationCurve(new Keyframe(0, 0, 1, 1), new Keyframe(1, 1, 1, 1));
@@ -73,8 +75,7 @@ namespace Start
                 Make("Spawn", null, -10, y).tag = "Respawn";
 
             var music = Make("Music").AddComponent<AudioSource>();
-            var sounds = Make("Sounds");
-            var endAudio = sounds.AddComponent<AudioSource>();
+            var endAudio = Make("Sounds").AddComponent<AudioSource>();
             BuildPlayer();
 
             var schedule = Add(Make("Schedule"), "Game.Schedule");
@@ -97,23 +98,16 @@ namespace Start
             var stanPool = Add(Make("StanEffectPool"), "Game.StanEffectPool",
                 ("AnimatorPrefab", Animate(stun, new AnimatorController().State("Stun", 1, true))), ("HoldPlace", new Vector2(30, -30)));
 
-            var ui = Canvas();
-            var blockPos = Ui("BlockPos", ui, 0, -420, 1920, 10);
-            var gameUi = GameUi(ui, out var levelUpPanel, out var skillPopupPanel);
-
             var controller = Make("GameController");
             var click = Make("ClickEffect", Prefabs);
-            var clickPs = click.AddComponent<ParticleSystem>();
-            Add(controller, "ClickEffectPool", ("Prefab", Add(click, "ClickEffect", ("Effect", clickPs))), ("Holder", new Vector3(40, 40)));
-            var skillPopup = SkillPopup(controller, skillPopupPanel);
-            Set(levelUpPanel, ("SkillPopup", skillPopup));
-            Set(gameUi, ("SkillPopup", skillPopup));
-            Add(controller, "Game.GameController", ("WaveController", waveController), ("Schedule", schedule), ("GameUi", gameUi),
-                ("CameraScaler", scaler), ("TextPool", textPool), ("StanEffectPool", stanPool), ("Maps", maps),
-                ("Datas", Enumerable.Range(0, 16).Select(i => Resources.Load<TextAsset>("Levels/Level" + i)).ToArray()),
-                ("GameFild", new Vector3(12, 8)), ("BlockPos", blockPos),
-                ("MusicSources", new[] { music }), ("SoundSources", new[] { endAudio }));
-            Set(gameUi, ("EndAudioSource", endAudio));
+            Add(controller, "ClickEffectPool", ("Holder", new Vector3(40, 40)),
+                ("Prefab", Add(click, "ClickEffect", ("Effect", click.AddComponent<ParticleSystem>()))));
+            var ui = Canvas();
+            var blockPos = Ui("BlockPos", ui, 0, -420, 1920, 10);
+            Add(controller, "Game.GameController", ("WaveController", waveController), ("Schedule", schedule),
+                ("GameUi", GameUi(ui, controller, endAudio)), ("CameraScaler", scaler), ("TextPool", textPool), ("StanEffectPool", stanPool),
+                ("Maps", maps), ("Datas", Enumerable.Range(0, 16).Select(i => Resources.Load<TextAsset>("Levels/Level" + i)).ToArray()),
+                ("GameFild", new Vector3(12, 8)), ("BlockPos", blockPos), ("MusicSources", new[] { music }), ("SoundSources", new[] { endAudio }));
         }
 
         private static void BuildPlayer()
@@ -150,14 +144,15 @@ namespace Start
                 ("fireRate", fireRate), ("fireSpeed", fireSpeed));
         }
 
-        private static AttackObject AttackPrefab((string Class, float Area, (string, object)[] Fields) a)
+        private static AttackObject AttackPrefab((string Class, float Area, string Particles, (string, object)[] Fields) a)
         {
             var go = Make(a.Class, Prefabs);
             var fields = new List<(string, object)>(a.Fields) { ("Stats", new AttackStats { Range = 20 }) };
+            fields.AddRange(a.Particles.Split(' ', StringSplitOptions.RemoveEmptyEntries)
+                .Select(n => (n, (object)Particles(n, n.EndsWith("Prefab") ? Prefabs : go.transform))));
             if (a.Area == 0)
             {
                 Sprite(go, 0.8f, 0.15f, 500);
-                fields.Add(("_particle", Particles("Trail", go.transform)));
                 fields.Add(("_collider", Box(go, 0.3f, 0.3f)));
             }
             else
@@ -169,15 +164,6 @@ namespace Start
                     return (Collider2D)Box(area, a.Area, a.Area * 0.7f);
                 }).ToArray();
                 fields.Add(("Area", a.Class == "SpikeAttack" ? areas : (object)areas[0]));
-                var effect = a.Class.Replace("Attack", "").Replace("Arrack", "") + "Effect";
-                if (a.Class != "SpikeAttack" && a.Class != "RootsAttack")
-                    fields.Add((effect, Particles(effect, go.transform)));
-                if (a.Class == "IgniteArrack" || a.Class == "LightningAttack")
-                    fields.Add((effect.Replace("Effect", "Meteor"), Particles("Meteor", go.transform)));
-                if (a.Class == "LightningAttack")
-                    fields.Add(("CollateralDamagePrefab", Particles("CollateralDamage", Prefabs)));
-                if (a.Class == "RootsAttack")
-                    fields.Add(("RootsPrefab", Particles("Root", Prefabs)));
             }
             return (AttackObject)Add(go, "Game.AttackObjects." + a.Class, fields.ToArray());
         }
@@ -272,53 +258,47 @@ namespace Start
         }
 
         // The battle UI, on the canvas (pixels): HUD, skill buttons, pause menu, skills panel, end panels, tutorial.
-        private static Component GameUi(Transform ui, out Component levelUpPanel, out RectTransform popupPanel)
+        private static Component GameUi(Transform ui, GameObject controller, AudioSource endAudio)
         {
             var gameUi = ui.gameObject.AddComponent(Type("Game.UI.GameUi"));
             var hud = Ui("Hud", ui, 0, 0, 1920, 1080);
-            var hpMask = Fill("PlayerHpMask", hud, -650, 490, 500, 30, 1);
-            var hp = Fill("PlayerHp", hud, -650, 490, 500, 30, 1);
-            var xpMask = Fill("PlayerXpMask", hud, -650, 450, 500, 20, 0);
-            var xp = Fill("PlayerXp", hud, -650, 450, 500, 20, 0);
             var wavePanel = Fill("WavePanel", hud, 0, 200, 800, 120, 0);
             var wavaObjs = Enumerable.Range(0, 4).Select(i => Ui("Wave" + i, hud, 500 + i * 80, 490, 80, 80)).ToArray();
-            var waveImages = wavaObjs.Select((w, i) => Fill("WaveImage" + i, w, 0, 0, 70, 70, 0)).ToArray();
-            var skillsBtn = Button("SkillsBtn", hud, 850, -400, 150, 150);
-            var skillsBtnPs = Particles("SkillsBtnEffect", skillsBtn.transform);
+            var skillsBtn = Button("SkillsBtn", hud, 850, -400, 150, 150, Call(gameUi, "OnSkillsBtn_Click"));
             var skillsBtnAnimator = Animate(skillsBtn.gameObject, new AnimatorController().State("Pulse", 1, true));
             skillsBtnAnimator.enabled = false;
-            var menuBtn = Button("MenuBtn", hud, 900, 490, 100, 100);
-            var slots = new Component[6][];
-            for (var k = 0; k < 6; k++)
-                slots[k] = new Component[9];
-            var skillButtons = new Button[9];
-            for (var i = 0; i < 9; i++)
+            Button("MenuBtn", hud, 900, 490, 100, 100, Call(gameUi, "OnMenuBtn_Click"));
+            var slots = Enumerable.Range(0, 9).Select(i =>
             {
-                var slot = skillButtons[i] = Button("Skill" + i * 3, hud, -820 + i * 170, -450, 150, 150);
-                slots[0][i] = Fill("Hider" + i, slot.transform, 0, 0, 150, 150, 1);
-                slots[1][i] = Image("Selecter" + i, slot.transform, 0, 0, 160, 160, false);
-                slots[2][i] = Image("Gray" + i, slot.transform, 0, 0, 150, 150);
-                slots[3][i] = Image("Blick" + i, slot.transform, -77, -77, 40, 150, false);
-                slots[4][i] = Image("Enabled" + i, slot.transform, 0, 0, 150, 150);
-                var timer = Text("Timer" + i, slot.transform, 0, 0, "", 150, 60);
+                var b = Button("Skill" + i * 3, hud, -820 + i * 170, -450, 150, 150, Call(gameUi, "UseSkill", i * 3)).transform;
+                var timer = Text("Timer" + i, b, 0, 0, "", 150, 60);
                 timer.enabled = false;
-                slots[5][i] = timer;
-            }
+                return (Hider: Fill("Hider" + i, b, 0, 0, 150, 150, 1), Selecter: Image("Selecter" + i, b, 0, 0, 160, 160, false),
+                    Gray: Image("Gray" + i, b, 0, 0, 150, 150), Blick: Image("Blick" + i, b, -77, -77, 40, 150, false),
+                    Enabled: Image("Enabled" + i, b, 0, 0, 150, 150), Timer: timer);
+            }).ToArray();
             var volleyHint = Image("VolleyHint", hud, -820, -300, 100, 100).gameObject;
             volleyHint.SetActive(false);
 
             var hider = Image("Hider", ui, 0, 0, 1920, 1080);
             hider.color = new Color(0, 0, 0, 0);
             hider.gameObject.SetActive(false);
+            // The pause menu; "MusicOn" is shown while music plays: pressing it switches music off, and so on.
             var menu = Ui("MenuPanel", ui, 0, 0, 1920, 1080);
-            var left = new[] { 250, 0, -250 }.Select((y, i) => Ui("MenuLeft" + i, menu, 0, y, 400, 150)).ToArray();
-            var right = new[] { 250, 0, -250 }.Select((y, i) => Ui("MenuRight" + i, menu, 0, y, 400, 150)).ToArray();
-            var resume = Button("ResumeBtn", left[0], -250, 0, 400, 150);
-            var restart = Button("RestartBtn", left[1], -250, 0, 400, 150);
-            var toMap = Button("ToMapBtn", left[2], -250, 0, 400, 150);
-            var toggles = new[] { "Music", "Sound", "Vibro" }.SelectMany((n, i) => new[]
+            Text("MenuTitle", menu, 0, 420, "PAUSE", 600, 100);
+            var left = new[] { "ResumeBtn_Click", "RestartBtn_Click", "ToMapBtn_Click" }.Select((handler, i) =>
             {
-                Button(n + "On", right[i], 250, 0, 150, 150), Button(n + "Off", right[i], 250, 0, 150, 150),
+                var row = Ui("MenuLeft" + i, menu, 0, 250 - i * 250, 400, 150);
+                Button(handler.Split('_')[0], row, -250, 0, 400, 150, Call(gameUi, handler));
+                return row;
+            }).ToArray();
+            var toggles = new Dictionary<string, GameObject>();
+            var right = new[] { "Music", "Sound", "Vibro" }.Select((n, i) =>
+            {
+                var row = Ui("MenuRight" + i, menu, 0, 250 - i * 250, 400, 150);
+                toggles[n + "On"] = Button(n + "On", row, 250, 0, 150, 150, Call(gameUi, n + "Enable", false)).gameObject;
+                toggles[n + "Off"] = Button(n + "Off", row, 250, 0, 150, 150, Call(gameUi, n + "Enable", true)).gameObject;
+                return row;
             }).ToArray();
             menu.gameObject.SetActive(false);
             var preloader = Image("Preloader", ui, 0, 0, 1920, 1080).gameObject;
@@ -331,66 +311,48 @@ namespace Start
             Animate(header.gameObject, new AnimatorController().State("Open", 0.5f, false));
             var headerText = Text("SkillsTitle", header, 0, 0, "", 800, 100);
             header.gameObject.SetActive(false);
-            var available = Text("AvailablePts", panel, 0, 360, "", 600);
             var treePts = new[] { "RangerPts", "MagePts", "DruidPts" }.Select((n, t) => Text(n, panel, -520 + t * 520, 300)).ToArray();
             var elements = Enum.GetNames(typeof(Skills)).Select((name, id) => SkillElement(name, id, panel)).ToArray();
-            var resetBtn = Button("ResetBtn", panel, -600, -430, 250, 100);
-            var skillsClose = Button("SkillsCloseBtn", panel, 740, 440, 100, 100);
             var refinement = Refinement(ui);
-            popupPanel = Ui("SkillPopupPanel", ui, 0, 0, 900, 700);
+            var resetBtn = Button("ResetBtn", panel, -600, -430, 250, 100, Call(refinement, "Show"));
+            Button("SkillsCloseBtn", panel, 740, 440, 100, 100, Call(gameUi, "OnSkillsCloseBtn_Click"));
+            var skillPopup = SkillPopup(controller, ui);
             // The skills panel rests active at its start scale (nothing): LevelUpPanel.Init, run as the scene wakes,
             // finds its UiSkillElements with GetComponentsInChildren, which skips inactive objects.
             panel.localScale = Vector3.zero;
-            levelUpPanel = Add(skills, "Game.UI.LevelUpPanel", ("_curve", Curve), ("_panelStartScale", Vector3.zero),
+            var levelUpPanel = Add(skills, "Game.UI.LevelUpPanel", ("SkillPopup", skillPopup), ("_curve", Curve), ("_panelStartScale", Vector3.zero),
                 ("Panel", panel), ("ResetButton", resetBtn), ("Header", header), ("UiSkillElements", elements), ("HederText", headerText),
-                ("AvailablePtsText", available), ("RangerPTS", treePts[0]), ("MagePTS", treePts[1]), ("DruidPTS", treePts[2]));
+                ("AvailablePtsText", Text("AvailablePts", panel, 0, 360, "", 600)), ("RangerPTS", treePts[0]), ("MagePTS", treePts[1]),
+                ("DruidPTS", treePts[2]));
+            // The refinement panel's yes pays, resets the skills and hides the panel.
+            var refineYes = (Button)Get(refinement, "YesButton");
+            foreach (var action in new[] { Call(refinement, "OnYesBtn_Ckick"), Call(levelUpPanel, "OnResetBtn_Click"), Call(refinement, "Hide") })
+                refineYes.onClick.AddListener(action);
 
-            var win = EndPanel("Win", "VICTORY", ui, Call(gameUi, "EndBtn"));
-            var lose = EndPanel("Lose", "DEFEAT", ui, Call(gameUi, "EndBtn"));
-            var like = Make("Like", ui);
+            var like = Make("Like", ui).AddComponent(Type("Game.UI.LikePanel"));
             var likePanel = Ui("LikePanel", like.transform, 0, 0, 900, 600);
             Text("LikeTitle", likePanel, 0, 200, "Do you like the game?", 800);
-            var likeYes = Button("LikeYes", likePanel, -200, -200, 250, 100);
-            var likeNo = Button("LikeNo", likePanel, 200, -200, 250, 100);
-            var likeComp = Add(like, "Game.UI.LikePanel", ("_curve", Curve), ("_panelStartScale", new Vector3(0.3f, 0.3f, 1)),
-                ("Panel", likePanel), ("Circle", Image("Circle", likePanel, 0, 0, 500, 500)));
+            Button("LikeYes", likePanel, -200, -200, 250, 100, Call(like, "OnYesBtn_Click"), Call(gameUi, "ToMapBtn_Click"));
+            Button("LikeNo", likePanel, 200, -200, 250, 100, Call(gameUi, "ToMapBtn_Click"));
+            Set(like, ("_curve", Curve), ("_panelStartScale", new Vector3(0.3f, 0.3f, 1)), ("Panel", likePanel),
+                ("Circle", Image("Circle", likePanel, 0, 0, 500, 500)));
             likePanel.gameObject.SetActive(false);
-            var tytor = Tytor(ui, gameUi, skillButtons[0].transform, elements);
 
-            Set(gameUi, ("Preloder", preloader), ("PlayerHp", hp), ("PlayerHpMask", hpMask),
-                ("PlayerXp", xp), ("PlayerXpMask", xpMask), ("Hider", hider), ("WavePanel", wavePanel),
+            Set(gameUi, toggles.Select(t => (t.Key, (object)t.Value)).ToArray());
+            return Set(gameUi, ("Preloder", preloader), ("PlayerHpMask", Fill("PlayerHpMask", hud, -650, 490, 500, 30, 1)),
+                ("PlayerHp", Fill("PlayerHp", hud, -650, 490, 500, 30, 1)), ("PlayerXpMask", Fill("PlayerXpMask", hud, -650, 450, 500, 20, 0)),
+                ("PlayerXp", Fill("PlayerXp", hud, -650, 450, 500, 20, 0)), ("Hider", hider), ("WavePanel", wavePanel),
                 ("HpText", Text("HpText", hud, -650, 490, "", 400, 40)), ("XpText", Text("XpText", hud, -650, 450, "", 400, 30)),
                 ("WaveText", Text("WaveText", wavePanel.transform, 0, 0, "", 600, 100)), ("LevelText", Text("LevelText", hud, -930, 470, "", 80, 80)),
-                ("Hiders", slots[0]), ("Selecter", slots[1]), ("GraySkills", slots[2]), ("Blicks", slots[3]), ("Enabled", slots[4]),
-                ("Timers", slots[5]), ("MenuPanel", menu), ("LevelUpPanel", levelUpPanel), ("WinPanel", win), ("LosePanel", lose),
-                ("Tytor", tytor), ("HideGraphic", new[] { hud }), ("LikePanel", likeComp), ("SkillBtnParticleSystem", skillsBtnPs),
-                ("SkillBtnAnimator", skillsBtnAnimator), ("WavaObjs", wavaObjs), ("WaveImages", waveImages),
+                ("Hiders", slots.Select(s => s.Hider)), ("Selecter", slots.Select(s => s.Selecter)), ("GraySkills", slots.Select(s => s.Gray)),
+                ("Blicks", slots.Select(s => s.Blick)), ("Enabled", slots.Select(s => s.Enabled)), ("Timers", slots.Select(s => s.Timer)),
+                ("MenuPanel", menu), ("LevelUpPanel", levelUpPanel), ("SkillPopup", skillPopup),
+                ("WinPanel", EndPanel("Win", "VICTORY", ui, Call(gameUi, "EndBtn"))), ("LosePanel", EndPanel("Lose", "DEFEAT", ui, Call(gameUi, "EndBtn"))),
+                ("Tytor", Tytor(ui, gameUi, slots[0].Hider.transform.parent.localPosition, elements)), ("HideGraphic", new[] { hud }), ("LikePanel", like),
+                ("SkillBtnParticleSystem", Particles("SkillsBtnEffect", skillsBtn.transform)), ("SkillBtnAnimator", skillsBtnAnimator),
+                ("WavaObjs", wavaObjs), ("WaveImages", wavaObjs.Select((w, i) => Fill("WaveImage" + i, w, 0, 0, 70, 70, 0))), ("EndAudioSource", endAudio),
                 ("WinClip", AudioClip.Create("Win", 44100, 1, 44100, false)), ("LoseClip", AudioClip.Create("Lose", 44100, 1, 44100, false)),
-                ("villey_arrow_tutor", volleyHint), ("MenuBtnsLeft", left), ("MenuBtnsRight", right),
-                ("MusicOn", toggles[0].gameObject), ("MusicOff", toggles[1].gameObject), ("SoundOn", toggles[2].gameObject),
-                ("SoundOff", toggles[3].gameObject), ("VibroOn", toggles[4].gameObject), ("VibroOff", toggles[5].gameObject));
-
-            skillsBtn.onClick.AddListener(Call(gameUi, "OnSkillsBtn_Click"));
-            menuBtn.onClick.AddListener(Call(gameUi, "OnMenuBtn_Click"));
-            for (var i = 0; i < 9; i++)
-                skillButtons[i].onClick.AddListener(Call(gameUi, "UseSkill", i * 3));
-            resume.onClick.AddListener(Call(gameUi, "ResumeBtn_Click"));
-            restart.onClick.AddListener(Call(gameUi, "RestartBtn_Click"));
-            toMap.onClick.AddListener(Call(gameUi, "ToMapBtn_Click"));
-            // "MusicOn" is shown while music plays: pressing it switches music off, and so on.
-            var switches = new[] { "MusicEnable", "SoundEnable", "VibroEnable" };
-            for (var i = 0; i < 6; i++)
-                toggles[i].onClick.AddListener(Call(gameUi, switches[i / 2], i % 2 == 1));
-            skillsClose.onClick.AddListener(Call(gameUi, "OnSkillsCloseBtn_Click"));
-            resetBtn.onClick.AddListener(Call(refinement, "Show"));
-            var refineYes = (Button)Get(refinement, "YesButton");
-            refineYes.onClick.AddListener(Call(refinement, "OnYesBtn_Ckick"));
-            refineYes.onClick.AddListener(Call(levelUpPanel, "OnResetBtn_Click"));
-            refineYes.onClick.AddListener(Call(refinement, "Hide"));
-            likeYes.onClick.AddListener(Call(likeComp, "OnYesBtn_Click"));
-            likeYes.onClick.AddListener(Call(gameUi, "ToMapBtn_Click"));
-            likeNo.onClick.AddListener(Call(gameUi, "ToMapBtn_Click"));
-            return gameUi;
+                ("villey_arrow_tutor", volleyHint), ("MenuBtnsLeft", left), ("MenuBtnsRight", right));
         }
 
         private static Image Fill(string name, Transform parent, float x, float y, float width, float height, float fill)
@@ -412,8 +374,9 @@ namespace Start
             return element;
         }
 
-        private static Component SkillPopup(GameObject controller, RectTransform panel)
+        private static Component SkillPopup(GameObject controller, Transform ui)
         {
+            var panel = Ui("SkillPopupPanel", ui, 0, 0, 900, 700);
             Image("PopupBack", panel, 0, 0, 900, 700);
             var confirm = Button("PopupConfirm", panel, 150, -260, 250, 100);
             var glow = Image("PopupGlow", confirm.transform, 0, 0, 270, 120);
@@ -459,7 +422,7 @@ namespace Start
 
         // The tutorial: its areas (0 first skill, 1 skill popup, 5 reset, 6 area attack, 7 its target, 8 mage skill,
         // 10 the menu's next level) over what they point at; a click on an enabled area runs its AreaEvent.
-        private static Component Tytor(Transform ui, Component gameUi, Transform firstSkill, Component[] elements)
+        private static Component Tytor(Transform ui, Component gameUi, Vector3 firstSkill, Component[] elements)
         {
             var go = Ui("Tytor", ui, 0, 0, 1920, 1080).gameObject;
             var shadow = Image("TytorShadow", go.transform, 0, 0, 1920, 1080, false);
@@ -467,7 +430,7 @@ namespace Start
             area.gameObject.SetActive(false);
             var at = new Dictionary<int, Vector3>
             {
-                [0] = firstSkill.localPosition, [1] = elements[(int)Skills.Impair].transform.localPosition,
+                [0] = firstSkill, [1] = elements[(int)Skills.Impair].transform.localPosition,
                 [8] = elements[(int)Skills.Ignite].transform.localPosition, [5] = new Vector3(-600, -430),
             };
             var areas = Enumerable.Range(0, 11).Select(i =>

@@ -24,6 +24,11 @@ namespace Start
                 else
                     script = args[i];
             }
+            if (script != null && !File.Exists(script))
+            {
+                Console.Error.WriteLine("no such script: " + script);
+                return 2;
+            }
             Shell.Init(save, versionUrl);
             using (var input = script == null ? Console.In : new StreamReader(script))
             {

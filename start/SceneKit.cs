@@ -52,11 +52,6 @@ namespace Start
             return Set(go.AddComponent(Type(type)), fields);
         }
 
-        public static T Add<T>(GameObject go, params (string, object)[] fields) where T : Component
-        {
-            return (T)Set(go.AddComponent<T>(), fields);
-        }
-
         // Sets fields (any visibility, most derived class first) as the scene file holds them; arrays and lists
         // are converted to the field's element type, ints to enums.
         public static T Set<T>(T target, params (string name, object value)[] fields)

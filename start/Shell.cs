@@ -48,7 +48,7 @@ namespace Start
                         if (Host.Click(words[1]))
                             Host.Step();
                         else
-                            Host.Out.WriteLine("no active object named " + words[1]);
+                            Host.Out.WriteLine("nothing to click named " + words[1]);
                         break;
                     case "dump" when words.Length == 1:
                         Dump();
@@ -74,10 +74,13 @@ namespace Start
             var o = Host.Out;
             foreach (var text in Object.FindObjectsOfType<Text>().Where(t => t.enabled && t.transform.lossyScale.x != 0))
                 o.WriteLine("text " + text.name + ": " + text.text.Replace(Environment.NewLine, " | "));
+            var areas = Object.FindObjectsOfType<Image>().Where(i => i.enabled && i.name.StartsWith("TytorArea") && i.name.Length > 9).ToList();
+            if (areas.Count > 0)
+                o.WriteLine("tutorial: " + string.Join(", ", areas.Select(i => i.name)));
             var save = Save.Instance;
-            o.WriteLine($"save: level {save.Level}, exp {save.Exp:0.#}, points {save.Pts}, coins {save.Coin}, last level {save.LastLevel}");
+            o.WriteLine(FormattableString.Invariant($"save: level {save.Level}, exp {save.Exp:0.#}, points {save.Pts}, coins {save.Coin}, last level {save.LastLevel}"));
             if (Player.Instance != null)
-                o.WriteLine($"player: hp {Player.Instance.Stats.Hp:0.#}/{Player.Instance.DefaultStats.Hp:0.#}, exp {Player.Instance.Stats.Exp:0.#}/{Player.Instance.DefaultStats.Exp:0.#}");
+                o.WriteLine(FormattableString.Invariant($"player: hp {Player.Instance.Stats.Hp:0.#}/{Player.Instance.DefaultStats.Hp:0.#}, exp {Player.Instance.Stats.Exp:0.#}/{Player.Instance.DefaultStats.Exp:0.#}"));
             var waves = Alive(SceneKit.Get(SceneKit.Type("Game.WaveController"), "Instance"));
             var enemies = waves == null ? null : SceneKit.Get(SceneKit.Get(waves, "EnemyPool"), "InUseObjects") as IEnumerable;
             if (enemies != null)

@@ -20,12 +20,15 @@ namespace UnityEngine
 
         private static string FindDataPath()
         {
-            for (var dir = new DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)
+            foreach (var start in new[] { AppContext.BaseDirectory, Directory.GetCurrentDirectory() })
             {
-                var assets = Path.Combine(dir.FullName, "src", "Assets");
-                if (Directory.Exists(assets))
+                for (var dir = new DirectoryInfo(start); dir != null; dir = dir.Parent)
                 {
-                    return assets;
+                    var assets = Path.Combine(dir.FullName, "src", "Assets");
+                    if (Directory.Exists(assets))
+                    {
+                        return assets;
+                    }
                 }
             }
             throw new DirectoryNotFoundException("src/Assets not found above " + AppContext.BaseDirectory);
