@@ -53,16 +53,10 @@ namespace Start
             ("RootsAttack", 3f, "RootsPrefab", new (string, object)[0]),
         };
 
-        private static readonly AnimationCurve Curve = new AnimationCurve(new Keyframe(0, 0, 1, 1), new Keyframe(1, 1, 1, 1));
 
         public static void Build()
         {
-            var camera = Make("Main Camera");
-            camera.tag = "MainCamera";
-            camera.transform.position = new Vector3(0, 0, -10);
-            var cam = camera.AddComponent<Camera>();
-            cam.orthographic = true;
-            cam.orthographicSize = 5.4f;
+            var camera = MainCamera();
             var scaler = Add(camera, "Game.CameraScaler", ("Width", 19.2f));
             camera.AddComponent<CameraShake>();
 

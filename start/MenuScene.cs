@@ -28,17 +28,11 @@ namespace Start
             ("First Blood", "Kill your first enemy."),
         };
 
-        private static readonly AnimationCurve Curve = new AnimationCurve(new Keyframe(0, 0, 1, 1), new Keyframe(1, 1, 1, 1));
         private static readonly Vector3 Half = new Vector3(0.5f, 0.5f, 0.5f);
 
         public static void Build()
         {
-            var camera = Make("Main Camera");
-            camera.tag = "MainCamera";
-            camera.transform.position = new Vector3(0, 0, -10);
-            var cam = camera.AddComponent<Camera>();
-            cam.orthographic = true;
-            cam.orthographicSize = 5.4f;
+            var camera = MainCamera();
             if (GoogleAdMobManager.GetInstance() == null)
             {
                 var managers = Make("GoogleManagers");

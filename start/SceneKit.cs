@@ -120,6 +120,20 @@ namespace Start
             return box;
         }
 
+        public static readonly AnimationCurve Curve = new AnimationCurve(new Keyframe(0, 0, 1, 1), new Keyframe(1, 1, 1, 1));
+
+        // The main camera, orthographic, looking at the centre of the map.
+        public static GameObject MainCamera()
+        {
+            var camera = Make("Main Camera");
+            camera.tag = "MainCamera";
+            camera.transform.position = new Vector3(0, 0, -10);
+            var cam = camera.AddComponent<Camera>();
+            cam.orthographic = true;
+            cam.orthographicSize = 5.4f;
+            return camera;
+        }
+
         // The scene's canvas: its UI is laid out in pixels, 1920x1080 around the centre of the screen.
         public static Transform Canvas()
         {
