@@ -74,6 +74,7 @@ namespace Tests
                 if (frames == 0)
                     return false;
                 Host.Step();
+                System.Threading.Thread.Yield();
             }
             return true;
         }

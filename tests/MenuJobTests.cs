@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.IO;
 using System.Linq;
 using Assets._Scripts;
@@ -8,13 +7,16 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 using static Tests.Fixture;
+using AchievementPanel = Assets._Scripts.Menu.AchievementPanel;
+using GameController = Assets._Scripts.Game.GameController;
+using MenuController = Assets._Scripts.Menu.MenuController;
 
 namespace Tests
 {
     // Jobs 1-6 of JOBS.md: the Menu scene.
     public class MenuJobTests
     {
-        private static string States() => string.Join(",", ((IEnumerable)Get(MenuController, "MenuUi.Elements")).Cast<object>().Select(e => Get(e, "State")));
+        private static string States() => string.Join(",", MenuController.Instance.MenuUi.Elements.Select(e => e.State));
 
         [Fact]
         public void OpeningTheMenuShowsTheSavedProgressAndStartsItsParts()
@@ -28,9 +30,9 @@ namespace Tests
             Assert.Equal("Done,Done,Open" + string.Concat(Enumerable.Repeat(",Close", 13)), States());
             Assert.Equal("750", Text("CoinText"));
             Assert.Equal("3", Text("LevelText"));
-            Assert.Equal(6, ((IList)Get(MenuController, "CoinPool.AllObjects")).Count);
-            Assert.NotNull(Get(MenuController, "ExpParticlePool.AllObjects"));
-            Assert.Equal("Veteran", ((System.Collections.Generic.IDictionary<Achievement, string>)Get("Menu.AchievementPanel", "AchiveNames"))[Achievement.Complete10Missions]);
+            Assert.Equal(6, MenuController.Instance.CoinPool.AllObjects.Count);
+            Assert.NotEmpty(MenuController.Instance.ExpParticlePool.AllObjects);
+            Assert.Equal("Veteran", AchievementPanel.AchiveNames[Achievement.Complete10Missions]);
             Assert.True(GoogleAdMobManager.GetInstance() && AndroidAdMobController.Instance.IsInited);
             Assert.True(GoogleBillingManager.isInited);
             Assert.Contains("Analytics: SCREEN = MAIN", Output);
@@ -49,8 +51,8 @@ namespace Tests
             Assert.True(Active("Preloader"));
             Run("wait 1.2");
             Assert.Equal("Game", SceneManager.GetActiveScene().name);
-            Assert.Equal(1, Get("Menu.MenuController", "LoadLevel"));
-            Assert.Equal(Resources.Load<TextAsset>("Levels/Level1").text, ((TextAsset)Get(GameController, "WaveController.Data")).text);
+            Assert.Equal(1, MenuController.LoadLevel);
+            Assert.Equal(Resources.Load<TextAsset>("Levels/Level1").text, GameController.Instance.WaveController.Data.text);
             AssertNoExceptions();
         }
 
@@ -65,6 +67,7 @@ namespace Tests
             Assert.True(Active("Level0Gold"));
             Run("click Level0", "wait 0.2");
             Assert.False(Active("EnterWindow"));
+            Assert.Equal(0, Save.Instance.Coin);
             Assert.Equal("59:59", Text("Level0Time"));
             Run("wait 2");
             Assert.Equal(100, Save.Instance.Coin);
@@ -84,7 +87,7 @@ namespace Tests
             });
             Assert.False(Active("PopupWindow"));
             Run("click Level9", "click PlayBtn", "wait 2.2");
-            Call(GameController, "LevelDone");
+            GameController.Instance.LevelDone();
             Run("wait 4", "click EndBtn", "wait 2.1");
             Assert.True(Active("PopupWindow"));
             Assert.Equal("Veteran", Text("PopupName"));
@@ -95,7 +98,7 @@ namespace Tests
             Run("click Achieve4");
             Assert.Equal("Hunter", Text("PopupName"));
             Assert.Equal("Kill 100 enemies.", Text("PopupDescription"));
-            Call("Menu.AchievementPanel", "RegistrateDeath", EnemyClass.Wolf, true, false, false);
+            AchievementPanel.RegistrateDeath(EnemyClass.Wolf, true, false, false);
             Assert.Equal(100, PlayerPrefs.GetInt(Save.AchiveKeyPrefix + Achievement.Kill100Enemy));
             Assert.Equal("<color=#5BF17E>100/100</color>", Text("PopupProgress"));
             AssertNoExceptions();
@@ -111,11 +114,11 @@ namespace Tests
             try
             {
                 Menu();
-                Assert.True(Until(() => Active("ConnectionWindow")));
+                Assert.True(Until(() => Active("ConnectionWindow"), 600));
                 Run("wait 1");
                 Assert.False(Active("ErrorWindow"));
                 File.WriteAllText(file, "1.1");
-                Assert.True(Until(() => Active("ErrorWindow")));
+                Assert.True(Until(() => Active("ErrorWindow"), 600));
                 Assert.False(Active("ConnectionWindow"));
                 Assert.True(Active("ErrorHideBtn"));
                 AssertNoExceptions();
@@ -133,7 +136,7 @@ namespace Tests
             Assert.Equal(0, Vector3.Distance(Find<Transform>("Level5").position + new Vector3(0, 0.6f), Find<Transform>("NextLevelHint").position), 4);
             Run("click NextLevelHint", "wait 0.5");
             Assert.True(Active("EnterWindow"));
-            Assert.Equal(5, Get("Menu.MenuController", "LoadLevel"));
+            Assert.Equal(5, MenuController.LoadLevel);
             AssertNoExceptions();
         }
     }

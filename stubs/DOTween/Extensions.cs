@@ -9,18 +9,10 @@ namespace DG.Tweening
     public static class ShortcutExtensions
     {
         public static Tweener DOMove(this Transform target, Vector3 endValue, float duration) =>
-            new Tweener(target, duration, () =>
-            {
-                var from = target.position;
-                return t => target.position = from + (endValue - from) * t;
-            });
+            To(target, duration, endValue, () => target.position, v => target.position = v);
 
         public static Tweener DOScale(this Transform target, Vector3 endValue, float duration) =>
-            new Tweener(target, duration, () =>
-            {
-                var from = target.localScale;
-                return t => target.localScale = from + (endValue - from) * t;
-            });
+            To(target, duration, endValue, () => target.localScale, v => target.localScale = v);
 
         public static Tweener DOScale(this Transform target, float endValue, float duration) =>
             target.DOScale(new Vector3(endValue, endValue, endValue), duration);
@@ -34,18 +26,10 @@ namespace DG.Tweening
             });
 
         public static Tweener DORotate(this Transform target, Vector3 endValue, float duration, RotateMode mode) =>
-            new Tweener(target, duration, () =>
-            {
-                var from = target.rotation.eulerAngles;
-                return t => target.rotation = Quaternion.Euler(from + (endValue - from) * t);
-            });
+            To(target, duration, endValue, () => target.rotation.eulerAngles, v => target.rotation = Quaternion.Euler(v));
 
         public static Tweener DOAnchorPos(this RectTransform target, Vector2 endValue, float duration) =>
-            new Tweener(target, duration, () =>
-            {
-                var from = target.anchoredPosition;
-                return t => target.anchoredPosition = from + (endValue - from) * t;
-            });
+            To(target, duration, endValue, () => target.anchoredPosition, v => target.anchoredPosition = v);
 
         public static Tweener DOAnchorPosX(this RectTransform target, float endValue, float duration) =>
             To(target, duration, endValue, () => target.anchoredPosition.x, x =>
@@ -56,20 +40,10 @@ namespace DG.Tweening
             });
 
         public static Tweener DOFade(this SpriteRenderer target, float endValue, float duration) =>
-            To(target, duration, endValue, () => target.color.a, a =>
-            {
-                var c = target.color;
-                c.a = a;
-                target.color = c;
-            });
+            Fade(target, duration, endValue, () => target.color, c => target.color = c);
 
-        public static Tweener DOFade(this Graphic target, float endValue, float duration) =>
-            To(target, duration, endValue, () => target.color.a, a =>
-            {
-                var c = target.color;
-                c.a = a;
-                target.color = c;
-            });
+        public static Tweener DOFade(this MaskableGraphic target, float endValue, float duration) =>
+            Fade(target, duration, endValue, () => target.color, c => target.color = c);
 
         public static Tweener DOFillAmount(this Image target, float endValue, float duration) =>
             To(target, duration, endValue, () => target.fillAmount, f => target.fillAmount = f);
@@ -93,6 +67,21 @@ namespace DG.Tweening
             {
                 var from = get();
                 return t => set(from + (endValue - from) * t);
+            });
+
+        private static Tweener To(object target, float duration, Vector3 endValue, Func<Vector3> get, Action<Vector3> set) =>
+            new Tweener(target, duration, () =>
+            {
+                var from = get();
+                return t => set(from + (endValue - from) * t);
+            });
+
+        private static Tweener Fade(object target, float duration, float endValue, Func<Color> get, Action<Color> set) =>
+            To(target, duration, endValue, () => get().a, a =>
+            {
+                var c = get();
+                c.a = a;
+                set(c);
             });
     }
 

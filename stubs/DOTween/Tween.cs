@@ -49,7 +49,7 @@ namespace DG.Tweening
                 return;
             }
             Goto(time);
-            TweenEngine.Call(OnUpdateCallback);
+            Host.Try(() => OnUpdateCallback?.Invoke());
         }
 
         internal void Complete()
@@ -61,8 +61,8 @@ namespace DG.Tweening
             Start();
             Finish();
             Killed = true;
-            TweenEngine.Call(OnUpdateCallback);
-            TweenEngine.Call(OnCompleteCallback);
+            Host.Try(() => OnUpdateCallback?.Invoke());
+            Host.Try(() => OnCompleteCallback?.Invoke());
         }
 
         private void Start()
@@ -200,18 +200,6 @@ namespace DG.Tweening
                 {
                     action(tween);
                 }
-            }
-        }
-
-        internal static void Call(TweenCallback callback)
-        {
-            try
-            {
-                callback?.Invoke();
-            }
-            catch (Exception e)
-            {
-                Debug.LogException(e);
             }
         }
     }

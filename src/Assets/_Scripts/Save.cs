@@ -59,6 +59,7 @@ namespace Assets._Scripts
                 {
                     OnSoundSwithChange(value);
                 }
+                SaveProgress();
             }
         }
 
@@ -72,6 +73,7 @@ namespace Assets._Scripts
                 {
                     OnMusicSwithChange(value);
                 }
+                SaveProgress();
             }
         }
 
@@ -141,6 +143,7 @@ namespace Assets._Scripts
             set
             {
                 isVibro = value;
+                SaveProgress();
             }
         }
 

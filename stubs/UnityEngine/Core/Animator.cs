@@ -1,6 +1,7 @@
 // Stand-in for Unity's UnityEngine.Animator (the Unity engine cannot be had here): the host gives it an AnimatorController
 // of states (clip length, looping, the bool parameter that enters it, events); while enabled the state's clip time
 // advances by deltaTime * speed and each event passed is sent by method name to the behaviours on the animator's object.
+// Float parameters and layer weights change nothing here (no blending).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -10,8 +11,6 @@ namespace UnityEngine
     public sealed class Animator : Behaviour
     {
         [SerializeField] private AnimatorController _controller;
-        private readonly Dictionary<string, float> _values = new Dictionary<string, float>();
-        private readonly Dictionary<int, float> _weights = new Dictionary<int, float>();
         private AnimationClip _state;
         private float _time;
         private int _entries;
@@ -20,7 +19,6 @@ namespace UnityEngine
 
         public AnimatorController runtimeAnimatorController
         {
-            get => _controller;
             set
             {
                 _controller = value;
@@ -34,7 +32,6 @@ namespace UnityEngine
 
         public void SetBool(string name, bool value)
         {
-            _values[name] = value ? 1 : 0;
             var state = value ? _controller?._states.Find(s => s._boolParam == name) : null;
             if (state != null && state != State)
             {
@@ -42,11 +39,15 @@ namespace UnityEngine
             }
         }
 
-        public void SetFloat(string name, float value) => _values[name] = value;
+        public void SetFloat(string name, float value)
+        {
+        }
 
         public int GetLayerIndex(string layerName) => _controller?._layers.IndexOf(layerName) ?? -1;
 
-        public void SetLayerWeight(int layerIndex, float weight) => _weights[layerIndex] = weight;
+        public void SetLayerWeight(int layerIndex, float weight)
+        {
+        }
 
         public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity)
         {

@@ -20,14 +20,6 @@ namespace UnityEngine
             Host.Objects.Add(this);
         }
 
-        public GameObject(string name, params Type[] components) : this(name)
-        {
-            foreach (var type in components)
-            {
-                AddComponent(type);
-            }
-        }
-
         public Transform transform { get; internal set; }
         public string tag { get; set; } = "Untagged";
         public bool activeSelf => _activeSelf;
@@ -55,7 +47,7 @@ namespace UnityEngine
         // UI components (and RectTransform itself) turn the object's Transform into a RectTransform.
         public Component AddComponent(Type type)
         {
-            if (type == typeof(RectTransform) || typeof(Graphic).IsAssignableFrom(type) || type == typeof(Button))
+            if (type == typeof(RectTransform) || typeof(MaskableGraphic).IsAssignableFrom(type) || type == typeof(Button))
             {
                 if (!(transform is RectTransform))
                 {
@@ -77,17 +69,7 @@ namespace UnityEngine
             return component;
         }
 
-        public T GetComponent<T>()
-        {
-            foreach (var c in _components)
-            {
-                if (c is T found)
-                {
-                    return found;
-                }
-            }
-            return default;
-        }
+        public T GetComponent<T>() => _components.OfType<T>().FirstOrDefault();
 
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
         {
@@ -160,7 +142,6 @@ namespace UnityEngine
 
         public string tag
         {
-            get => _gameObject.tag;
             set => _gameObject.tag = value;
         }
 

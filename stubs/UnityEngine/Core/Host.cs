@@ -112,14 +112,7 @@ namespace UnityEngine
                 var handlers = t.gameObject._components.OfType<IPointerClickHandler>().Where(h => !(h is Behaviour b) || b.enabled).ToArray();
                 foreach (var handler in handlers)
                 {
-                    try
-                    {
-                        handler.OnPointerClick(data);
-                    }
-                    catch (Exception e)
-                    {
-                        Debug.LogException(e);
-                    }
+                    Try(() => handler.OnPointerClick(data));
                 }
                 if (handlers.Length > 0)
                 {
@@ -184,20 +177,9 @@ namespace UnityEngine
         // Awake (once) and OnEnable of every behaviour under go; held back while a scene or a clone is being built.
         internal static void Activate(GameObject go)
         {
-            if (Hold > 0)
+            if (Hold == 0)
             {
-                return;
-            }
-            foreach (var b in go._components.OfType<MonoBehaviour>().ToArray())
-            {
-                Wake(b);
-            }
-            foreach (var child in go.transform._children.ToArray())
-            {
-                if (child.gameObject._activeSelf)
-                {
-                    Activate(child.gameObject);
-                }
+                Each(go, Wake);
             }
         }
 
@@ -219,18 +201,24 @@ namespace UnityEngine
             }
         }
 
-        internal static void Deactivate(GameObject go)
+        internal static void Deactivate(GameObject go) => Each(go, b =>
+        {
+            b.StopAllCoroutines();
+            b._onEnabled = false;
+        });
+
+        // The behaviours of go, then those of its active children, depth first.
+        private static void Each(GameObject go, Action<MonoBehaviour> action)
         {
             foreach (var b in go._components.OfType<MonoBehaviour>().ToArray())
             {
-                b.StopAllCoroutines();
-                Disable(b);
+                action(b);
             }
             foreach (var child in go.transform._children.ToArray())
             {
                 if (child.gameObject._activeSelf)
                 {
-                    Deactivate(child.gameObject);
+                    Each(child.gameObject, action);
                 }
             }
         }
@@ -243,7 +231,7 @@ namespace UnityEngine
             }
             else
             {
-                Disable(b);
+                b._onEnabled = false;
             }
         }
 
@@ -256,20 +244,20 @@ namespace UnityEngine
             }
         }
 
-        private static void Disable(MonoBehaviour b)
+        internal static void Call(Action<object> method, MonoBehaviour b)
         {
-            if (b._onEnabled)
+            if (method != null)
             {
-                b._onEnabled = false;
-                Call(b.Magic.OnDisable, b);
+                Try(() => method(b));
             }
         }
 
-        internal static void Call(Action<object> method, MonoBehaviour b)
+        // Runs the game's code: an exception is logged (and counted) and the frame goes on.
+        internal static void Try(Action action)
         {
             try
             {
-                method?.Invoke(b);
+                action();
             }
             catch (Exception e)
             {

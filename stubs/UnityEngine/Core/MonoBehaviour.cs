@@ -49,19 +49,18 @@ namespace UnityEngine
         private const BindingFlags Flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
         private static readonly Dictionary<Type, Magic> _byType = new Dictionary<Type, Magic>();
         private static readonly Dictionary<(Type, string), MethodInfo> _byName = new Dictionary<(Type, string), MethodInfo>();
-        internal Action<object> Awake, OnEnable, OnDisable, Start, Update, FixedUpdate, OnDestroy;
+        internal Action<object> Awake, OnEnable, Start, Update, FixedUpdate, OnDestroy;
         internal Action<object, Collider2D> OnTriggerEnter2D;
 
         internal static Magic Of(Type type)
         {
+            Action<object> Method(string name) => (Action<object>)Bind(type, name);
             if (!_byType.TryGetValue(type, out var magic))
             {
                 _byType[type] = magic = new Magic
                 {
-                    Awake = (Action<object>)Bind(type, "Awake"), OnEnable = (Action<object>)Bind(type, "OnEnable"),
-                    OnDisable = (Action<object>)Bind(type, "OnDisable"), Start = (Action<object>)Bind(type, "Start"),
-                    Update = (Action<object>)Bind(type, "Update"), FixedUpdate = (Action<object>)Bind(type, "FixedUpdate"),
-                    OnDestroy = (Action<object>)Bind(type, "OnDestroy"),
+                    Awake = Method("Awake"), OnEnable = Method("OnEnable"), Start = Method("Start"), Update = Method("Update"),
+                    FixedUpdate = Method("FixedUpdate"), OnDestroy = Method("OnDestroy"),
                     OnTriggerEnter2D = (Action<object, Collider2D>)Bind(type, "OnTriggerEnter2D", typeof(Collider2D))
                 };
             }
@@ -107,30 +106,19 @@ namespace UnityEngine
             {
                 return false;
             }
-            try
-            {
-                method.Invoke(target, BindingFlags.DoNotWrapExceptions, null, null, null);
-            }
-            catch (Exception e)
-            {
-                Debug.LogException(e);
-            }
+            Host.Try(() => method.Invoke(target, BindingFlags.DoNotWrapExceptions, null, null, null));
             return true;
         }
     }
 
-    public class YieldInstruction
-    {
-    }
-
-    public sealed class WaitForSeconds : YieldInstruction
+    public sealed class WaitForSeconds
     {
         internal readonly float _seconds;
 
         public WaitForSeconds(float seconds) => _seconds = seconds;
     }
 
-    public sealed class Coroutine : YieldInstruction
+    public sealed class Coroutine
     {
         internal readonly MonoBehaviour _owner;
         private readonly IEnumerator _routine;

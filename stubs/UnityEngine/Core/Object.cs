@@ -5,7 +5,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using UnityEngine.Events;
+using UnityEngine.UI;
 
 namespace UnityEngine
 {
@@ -151,10 +151,9 @@ namespace UnityEngine
                 case Object o:
                     return map.TryGetValue(o, out var mapped) ? mapped : o;
                 case string _:
+                case AnimationCurve _:
                     return value;
-                case AnimationCurve curve:
-                    return new AnimationCurve(curve.keys);
-                case UnityEvent e:
+                case Button.ButtonClickedEvent e:
                     return e.Copy();
                 case Array array:
                     var items = Array.CreateInstance(array.GetType().GetElementType(), array.Length);
@@ -199,20 +198,19 @@ namespace UnityEngine
 
         private static bool Serialisable(Type t)
         {
-            if (t.IsPrimitive || t.IsEnum || t == typeof(string) || t == typeof(AnimationCurve) || typeof(Object).IsAssignableFrom(t)
-                || typeof(UnityEvent).IsAssignableFrom(t))
+            if (t.IsPrimitive || t.IsEnum || t == typeof(string) || t == typeof(AnimationCurve) || typeof(Object).IsAssignableFrom(t))
             {
                 return true;
             }
             if (t.IsArray)
             {
-                return t.GetArrayRank() == 1 && Serialisable(t.GetElementType());
+                return Serialisable(t.GetElementType());
             }
             if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
             {
                 return Serialisable(t.GetGenericArguments()[0]);
             }
-            return t.Namespace?.StartsWith("System") != true && !typeof(Delegate).IsAssignableFrom(t) && !t.IsInterface && !t.IsAbstract
+            return t.Namespace?.StartsWith("System") != true && !t.IsAbstract
                 && (t.IsValueType || t.IsDefined(typeof(SerializableAttribute), false));
         }
     }

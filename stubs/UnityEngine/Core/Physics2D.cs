@@ -9,7 +9,6 @@ namespace UnityEngine
     {
         private static HashSet<long> _touching = new HashSet<long>();
 
-        [field: SerializeField] public Vector2 offset { get; set; }
         public abstract Bounds bounds { get; }
 
         public bool OverlapPoint(Vector2 point)
@@ -67,14 +66,7 @@ namespace UnityEngine
                 var method = b.Magic.OnTriggerEnter2D;
                 if (method != null && !b._destroyed)
                 {
-                    try
-                    {
-                        method(b, other);
-                    }
-                    catch (System.Exception e)
-                    {
-                        Debug.LogException(e);
-                    }
+                    Host.Try(() => method(b, other));
                 }
             }
         }
@@ -84,15 +76,7 @@ namespace UnityEngine
     {
         [field: SerializeField] public Vector2 size { get; set; } = Vector2.one;
 
-        public override Bounds bounds
-        {
-            get
-            {
-                var scale = transform.lossyScale;
-                return new Bounds(transform.position + Vector3.Scale(offset, scale),
-                    new Vector3(size.x * Mathf.Abs(scale.x), size.y * Mathf.Abs(scale.y)));
-            }
-        }
+        public override Bounds bounds => transform.Box(size);
     }
 
     public sealed class Rigidbody2D : Component

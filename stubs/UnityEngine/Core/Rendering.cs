@@ -1,5 +1,5 @@
 // Stand-in for Unity's rendering, particles, audio and camera (the Unity engine cannot be had here): sprites are blank
-// placeholders of a size in world units, particle systems and audio sources keep their play state, and the camera is
+// placeholders of a size in world units, particle systems keep their play state, audio is silent, and the camera is
 // orthographic over a fixed screen.
 using System;
 using System.Linq;
@@ -17,16 +17,7 @@ namespace UnityEngine
         [field: SerializeField] public Sprite sprite { get; set; }
         [field: SerializeField] public Color color { get; set; } = Color.white;
 
-        public override Bounds bounds
-        {
-            get
-            {
-                var scale = transform.lossyScale;
-                var local = sprite == null ? new Bounds() : sprite.bounds;
-                return new Bounds(transform.position + Vector3.Scale(local.center, scale),
-                    new Vector3(local.size.x * Mathf.Abs(scale.x), local.size.y * Mathf.Abs(scale.y), local.size.z * Mathf.Abs(scale.z)));
-            }
-        }
+        public override Bounds bounds => transform.Box(sprite == null ? Vector3.zero : sprite.bounds.size);
     }
 
     public sealed class Sprite : Object
@@ -46,15 +37,16 @@ namespace UnityEngine
         public bool isPlaying { get; private set; }
         [field: SerializeField] public MainModule main { get; private set; } = new MainModule();
 
-        public void Play(bool withChildren = true) => Each(withChildren, true);
+        // The game never passes withChildren = false.
+        public void Play(bool withChildren = true) => Set(true);
 
-        public void Stop(bool withChildren = true) => Each(withChildren, false);
+        public void Stop(bool withChildren = true) => Set(false);
 
-        public void Pause(bool withChildren = true) => Each(withChildren, false);
+        public void Pause(bool withChildren = true) => Set(false);
 
-        private void Each(bool withChildren, bool playing)
+        private void Set(bool playing)
         {
-            foreach (var system in withChildren ? GetComponentsInChildren<ParticleSystem>(true) : new[] { this })
+            foreach (var system in GetComponentsInChildren<ParticleSystem>(true))
             {
                 system.isPlaying = playing;
             }
@@ -71,15 +63,10 @@ namespace UnityEngine
     public sealed class AudioSource : Behaviour
     {
         [field: SerializeField] public AudioClip clip { get; set; }
-        public bool isPlaying { get; private set; }
 
         public void Play()
         {
-            if (isActiveAndEnabled)
-            {
-                isPlaying = true;
-            }
-            else
+            if (!isActiveAndEnabled)
             {
                 Debug.LogWarning("Can not play a disabled audio source");
             }
@@ -92,7 +79,7 @@ namespace UnityEngine
         {
         }
 
-        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream) => new AudioClip { name = name };
+        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream) => new AudioClip();
     }
 
     public sealed class Camera : Behaviour

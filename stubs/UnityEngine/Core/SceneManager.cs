@@ -1,6 +1,5 @@
 // Stand-in for Unity's UnityEngine.SceneManagement (the Unity engine cannot be had here): a load asked for is done at the
 // start of the next frame (async: once allowSceneActivation is true) by the builder that the host registered.
-using System;
 using System.Linq;
 using UnityEngine.Events;
 
@@ -16,7 +15,7 @@ namespace UnityEngine.SceneManagement
         public string name { get; internal set; }
     }
 
-    public class AsyncOperation : YieldInstruction
+    public class AsyncOperation
     {
         public bool allowSceneActivation { get; set; } = true;
     }
@@ -59,35 +58,23 @@ namespace UnityEngine.SceneManagement
             }
             if (_active.name != null)
             {
-                Raise(() => sceneUnloaded?.Invoke(_active));
+                Host.Try(() => sceneUnloaded?.Invoke(_active));
             }
             _active = new Scene { name = _pendingName };
             Host.Hold++;
-            Raise(build);
+            Host.Try(build);
             Host.Hold--;
             foreach (var go in Host.Objects.Where(o => !o._destroyed && o.transform._parent is null && o._activeSelf).ToArray())
             {
                 Host.Activate(go);
             }
-            Raise(() => sceneLoaded?.Invoke(_active, LoadSceneMode.Single));
+            Host.Try(() => sceneLoaded?.Invoke(_active, LoadSceneMode.Single));
         }
 
         internal static void Reset()
         {
             _active = default;
             _pending = null;
-        }
-
-        private static void Raise(Action action)
-        {
-            try
-            {
-                action();
-            }
-            catch (Exception e)
-            {
-                Debug.LogException(e);
-            }
         }
     }
 }

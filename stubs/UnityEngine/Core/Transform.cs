@@ -20,7 +20,6 @@ namespace UnityEngine
 
         public Quaternion localRotation
         {
-            get => _localRotation;
             set => _localRotation = value;
         }
 
@@ -85,6 +84,13 @@ namespace UnityEngine
         {
             var local = _parent is null ? point : _parent.InverseTransformPoint(point);
             return Divide(Quaternion.Inverse(_localRotation) * (local - _localPosition), _localScale);
+        }
+
+        // A box of that size centred on this transform, in world units.
+        internal Bounds Box(Vector3 size)
+        {
+            var scale = lossyScale;
+            return new Bounds(position, new Vector3(size.x * Mathf.Abs(scale.x), size.y * Mathf.Abs(scale.y), size.z * Mathf.Abs(scale.z)));
         }
 
         private static Vector3 Divide(Vector3 a, Vector3 b) =>

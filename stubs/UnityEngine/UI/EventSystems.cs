@@ -6,23 +6,18 @@ using UnityEngine.UI;
 
 namespace UnityEngine.EventSystems
 {
-    public interface IEventSystemHandler
-    {
-    }
-
-    public interface IPointerClickHandler : IEventSystemHandler
+    public interface IPointerClickHandler
     {
         void OnPointerClick(PointerEventData eventData);
     }
 
-    public interface IPointerEnterHandler : IEventSystemHandler
+    // Nothing points or hovers here: the game implements these, nobody calls them.
+    public interface IPointerEnterHandler
     {
-        void OnPointerEnter(PointerEventData eventData);
     }
 
-    public interface IPointerExitHandler : IEventSystemHandler
+    public interface IPointerExitHandler
     {
-        void OnPointerExit(PointerEventData eventData);
     }
 
     public class PointerEventData
@@ -54,7 +49,7 @@ namespace UnityEngine.EventSystems
             }
             var point = camera.ScreenToWorldPoint(eventData.position);
             var hits = Host.Objects.Where(go => !go._destroyed && go.transform._parent is null)
-                .SelectMany(go => go.GetComponentsInChildren<Graphic>())
+                .SelectMany(go => go.GetComponentsInChildren<MaskableGraphic>())
                 .Where(g => g.enabled && Contains(g.rectTransform, point))
                 .Select(g => new RaycastResult { gameObject = g.gameObject });
             raycastResults.AddRange(hits.Reverse());

@@ -1,19 +1,16 @@
 // Stand-in for Unity's UnityEngine.UI (the Unity engine cannot be had here): graphics with colour (images with sprite and
 // fill, texts) on RectTransforms, and a Button whose click invokes onClick while it is interactable.
 using System;
+using System.Collections.Generic;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-    public abstract class Graphic : MonoBehaviour
+    public abstract class MaskableGraphic : MonoBehaviour
     {
         [field: SerializeField] public Color color { get; set; } = Color.white;
         public RectTransform rectTransform => (RectTransform)transform;
-    }
-
-    public abstract class MaskableGraphic : Graphic
-    {
     }
 
     public class Image : MaskableGraphic
@@ -41,8 +38,24 @@ namespace UnityEngine.UI
         }
 
         [Serializable]
-        public class ButtonClickedEvent : UnityEvent
+        public class ButtonClickedEvent
         {
+            private List<UnityAction> _calls = new List<UnityAction>();
+
+            public void AddListener(UnityAction call) => _calls.Add(call);
+
+            public void RemoveAllListeners() => _calls.Clear();
+
+            public void Invoke()
+            {
+                foreach (var call in _calls.ToArray())
+                {
+                    call();
+                }
+            }
+
+            // For Instantiate: a new event with the same listeners.
+            internal ButtonClickedEvent Copy() => new ButtonClickedEvent { _calls = new List<UnityAction>(_calls) };
         }
     }
 }

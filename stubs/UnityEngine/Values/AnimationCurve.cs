@@ -1,25 +1,16 @@
-// Stand-in for Unity's UnityEngine.AnimationCurve (the Unity engine cannot be had here): keys joined by Hermite splines, clamped at both ends.
+// Stand-in for Unity's UnityEngine.AnimationCurve (the Unity engine cannot be had here): keys joined by Hermite splines, clamped at
+// both ends; nothing changes a curve once made, so clones share it.
 using System.Linq;
 
 namespace UnityEngine
 {
     public class AnimationCurve
     {
-        private Keyframe[] _keys;
-
-        public AnimationCurve() : this(new Keyframe[0])
-        {
-        }
+        private readonly Keyframe[] _keys;
 
         public AnimationCurve(params Keyframe[] keys)
         {
-            this.keys = keys;
-        }
-
-        public Keyframe[] keys
-        {
-            get => (Keyframe[])_keys.Clone();
-            set => _keys = value.OrderBy(k => k.time).ToArray();
+            _keys = keys.OrderBy(k => k.time).ToArray();
         }
 
         public float Evaluate(float time)

@@ -9,9 +9,9 @@ namespace UnityEngine
             extents = size * 0.5f;
         }
 
-        public Vector3 center { get; set; }
-        public Vector3 extents { get; set; }
-        public Vector3 size { get => extents * 2; set => extents = value * 0.5f; }
+        public Vector3 center { get; }
+        public Vector3 extents { get; }
+        public Vector3 size => extents * 2;
         public Vector3 min => center - extents;
         public Vector3 max => center + extents;
 

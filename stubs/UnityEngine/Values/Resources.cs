@@ -9,7 +9,7 @@ namespace UnityEngine
         public static T Load<T>(string path) where T : Object
         {
             var file = new[] { ".json", ".txt" }.Select(e => Path.Combine(Application.dataPath, "Resources", path + e)).FirstOrDefault(File.Exists);
-            return file == null ? null : new TextAsset(File.ReadAllText(file)) { name = Path.GetFileName(path) } as T;
+            return file == null ? null : new TextAsset(File.ReadAllText(file)) as T;
         }
     }
 }

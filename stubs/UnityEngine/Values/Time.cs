@@ -4,6 +4,6 @@ namespace UnityEngine
     public static class Time
     {
         public static float time { get; internal set; }
-        public static float deltaTime { get; internal set; } = 1f / 60;
+        public static float deltaTime => 1f / 60;
     }
 }
