@@ -92,6 +92,9 @@ namespace Tests
             Assert.False(Player.Instance.Blood.isPlaying);
             Assert.True(Until(() => Player.Instance.Blood.isPlaying));
             Assert.Contains(Enemies(), e => e.Class == EnemyClass.OrcArcher && e.Stats.Hp < e.DefaultStats.Hp);
+            var wizard = (Magician)Game.WaveController.EnemyPool.GetFreeObject(EnemyClass.Wizard);
+            wizard.OnTeleportation();
+            Assert.Equal((Vector2)wizard.transform.position, wizard.Target);
             AssertNoExceptions();
         }
 
@@ -100,6 +103,8 @@ namespace Tests
         {
             Battle(0, () => Save.Instance.exp = 195);
             Assert.True(Until(() => Save.Instance.Level == 1));
+            var saved = JsonUtility.FromJson<Save>(File.ReadAllText(Path.Combine(SaveDir, "SaveData")));
+            Assert.Equal((1, 1, 4f), (saved.level, saved.pts, saved.exp));
             Assert.Equal(1, Save.Instance.Pts);
             Assert.Equal(4, Player.Instance.Stats.Exp);
             Assert.Equal(320, Player.Instance.DefaultStats.Exp);
@@ -136,6 +141,7 @@ namespace Tests
             Assert.Equal("", Text("RefineCost"));
             Run("click RefineYes");
             Assert.Equal((0, 2, 1500), (Skill(Skills.Impair).Level, Save.Instance.Pts, Save.Instance.Coin));
+            Assert.Equal("PTS: 1", Text("RangerPts"));
             Run("click Impair", "click PopupConfirm", "click PopupClose", "click ResetBtn", "wait 0.5");
             Assert.Equal("Cost: 1000", Text("RefineCost"));
             Run("click RefineYes");

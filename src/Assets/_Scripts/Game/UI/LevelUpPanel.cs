@@ -148,12 +148,13 @@ namespace Assets._Scripts.Game.UI
             }
 
             SkillPopup.SkillUp = null;
-            Save.Instance.Pts += Save.Instance.PlayerSkills.Sum(skill => skill.Level) - 1;
+            var pts = Save.Instance.PlayerSkills.Sum(skill => skill.Level) - 1;
             foreach (Save.Skill skill in Save.Instance.PlayerSkills)
             {
                 skill.Level = 0;
             }
             Save.Instance.PlayerSkills.Find(skill => skill.Id == Skills.Volley).Level = 1;
+            Save.Instance.Pts += pts;
             
             Save.Instance.SaveProgress();
             ResetButton.interactable = false;

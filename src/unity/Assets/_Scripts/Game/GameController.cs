@@ -103,6 +103,7 @@ namespace Assets._Scripts.Game
                 Save.Instance.Pts++;
                 player.ResetNeadExp();
                 player.Stats.Exp -= needExp;
+                Save.Instance.SaveProgress();
                 Player.Instance.LevelUp.Play(true);
                 GameUi.SkillBtnAnimator.enabled = true;
                 GameUi.SkillBtnParticleSystem.Play(true);

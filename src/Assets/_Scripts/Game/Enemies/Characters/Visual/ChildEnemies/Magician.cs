@@ -26,6 +26,7 @@ namespace Assets._Scripts.Game.Enemies
         {
             transform.position = new Vector3(Random.Range(-GameController.Instance.GameFild.x / 2, GameController.Instance.GameFild.x / 2),
                                              Random.Range(-GameController.Instance.GameFild.y / 2, GameController.Instance.GameFild.y / 2));
+            Target = transform.position;
             Attack();
         }
     }
