@@ -98,10 +98,12 @@ namespace Start
                 ("Prefab", Add(click, "ClickEffect", ("Effect", click.AddComponent<ParticleSystem>()))));
             var ui = Canvas();
             var blockPos = Ui("BlockPos", ui, 0, -420, 1920, 10);
-            Add(controller, "Game.GameController", ("WaveController", waveController), ("Schedule", schedule),
+            var game = Add(controller, "Game.GameController", ("WaveController", waveController), ("Schedule", schedule),
                 ("GameUi", GameUi(ui, controller, endAudio)), ("CameraScaler", scaler), ("TextPool", textPool), ("StanEffectPool", stanPool),
                 ("Maps", maps), ("Datas", Enumerable.Range(0, 16).Select(i => Resources.Load<TextAsset>("Levels/Level" + i)).ToArray()),
                 ("GameFild", new Vector3(12, 8)), ("BlockPos", blockPos), ("MusicSources", new[] { music }), ("SoundSources", new[] { endAudio }));
+            // The HUD's button whose click ends the battle at once as a win (GameController.LevelDone), below the pause button.
+            Button("LevelDoneBtn", ((Transform[])Get(Get(game, "GameUi"), "HideGraphic"))[0], 880, 360, 120, 100, Call(game, "LevelDone"));
         }
 
         private static void BuildPlayer()

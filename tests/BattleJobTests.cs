@@ -199,7 +199,7 @@ namespace Tests
         public void WinningGivesGoldOpensTheNextLevelTypesTheStatsAndAsksForARatingOnLevelFour()
         {
             Battle(4);
-            Game.LevelDone();
+            Run("click LevelDoneBtn");
             Assert.Equal((2, 2, 5, 11250), (Save.Instance.Level, Save.Instance.Pts, Save.Instance.LastLevel, Save.Instance.Coin));
             Assert.Equal(169, Player.Instance.Stats.Exp);
             Run("wait 1.9");
