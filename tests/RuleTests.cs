@@ -298,8 +298,8 @@ namespace Tests
         public void WaveControllerCountsItsMobsAndTheirExp()
         {
             Battle(1);
-            Assert.Equal(5 + 3 + 2, Game.WaveController.AllMobs);
-            Assert.Equal(8 * (20 / 10 + 7) + 2 * (30 / 10 + 5 * 7), Game.WaveController.TotalScore);
+            Assert.Equal(5 + 3 + 4, Game.WaveController.AllMobs);
+            Assert.Equal(8 * (20 / 10 + 7) + 4 * (30 / 10 + 5 * 7), Game.WaveController.TotalScore);
             AssertNoExceptions();
         }
 
