@@ -73,7 +73,7 @@ namespace Start
         {
             var o = Host.Out;
             foreach (var text in Object.FindObjectsOfType<Text>().Where(t => t.enabled && t.transform.lossyScale.x != 0))
-                o.WriteLine("text " + text.name + ": " + text.text.Replace(Environment.NewLine, " | "));
+                o.WriteLine("text " + text.name + ": " + text.text.Replace(Environment.NewLine, " | ").Replace("\n", " | "));
             var areas = Object.FindObjectsOfType<Image>().Where(i => i.enabled && i.name.StartsWith("TytorArea") && i.name.Length > 9).ToList();
             if (areas.Count > 0)
                 o.WriteLine("tutorial: " + string.Join(", ", areas.Select(i => i.name)));

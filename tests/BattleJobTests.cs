@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using Assets._Scripts;
 using Assets._Scripts.Game;
+using Assets._Scripts.Game.AttackObjects;
 using Assets._Scripts.Game.Enemies;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -95,6 +96,16 @@ namespace Tests
             var wizard = (Magician)Game.WaveController.EnemyPool.GetFreeObject(EnemyClass.Wizard);
             wizard.OnTeleportation();
             Assert.Equal((Vector2)wizard.transform.position, wizard.Target);
+
+            RangedFighter Archer() => (RangedFighter)Game.WaveController.EnemyPool.GetFreeObject(EnemyClass.OrcArcher);
+            var (creator, shooter) = (Archer(), Archer());
+            var shot = creator.GetFreeObject();
+            creator.ReturnObject(shot);
+            shooter.Stats.AttackForce = 2;
+            while (shooter.GetFreeObject() != shot) { }
+            var (playerHp, shooterHp) = (Player.Instance.Stats.Hp, shooter.Stats.Hp);
+            shot.Complete();
+            Assert.Equal((playerHp - 2, shooterHp - 0.2f * 40), (Player.Instance.Stats.Hp, shooter.Stats.Hp));
             AssertNoExceptions();
         }
 
@@ -152,7 +163,13 @@ namespace Tests
         [Fact]
         public void AnActiveSkillStrikesWhereTappedAndCoolsDown()
         {
-            Battle(0, () => Skill(Skills.Lightning).Level = 1);
+            Battle(0, () =>
+            {
+                Skill(Skills.Lightning).Level = 1;
+                Skill(Skills.Roots).Level = 1;
+            });
+            Run("click Skill24", "tap 3 3", "wait 2.3");
+            Assert.Equal(new Vector2(20, 30), (Vector2)Player.Instance.AllObjects.OfType<RootsAttack>().Single().transform.position);
             var wolf = Walker();
             Run("click Skill12");
             Assert.True(Find<Image>("Selecter4").enabled);
@@ -165,6 +182,13 @@ namespace Tests
             Run("wait 3.1", "click Skill12");
             Assert.Equal("5", Text("Timer4"));
             Assert.False(Find<Image>("Selecter4").enabled);
+
+            Battle(0, () => Skill(Skills.Lightning).Level = 1);
+            Run("click Skill12", "click Skill0", "wait 1.5");
+            Assert.True(Find<Image>("Selecter4").enabled && Text("Timer0") != null);
+            Battle(0, () => Skill(Skills.Lightning).Level = 1);
+            Run("click Skill12", "click Skill0", "tap -3 3", "wait 0.3");
+            Assert.Equal(0, Vector2.Distance(new Vector2(-3, 3), Player.Instance.AllObjects.OfType<LightningAttack>().Single().transform.position), 2);
             AssertNoExceptions();
         }
 
@@ -262,6 +286,12 @@ namespace Tests
             var saved = JsonUtility.FromJson<Save>(File.ReadAllText(Path.Combine(SaveDir, "SaveData")));
             Assert.Equal((1, 2260, 36f), (saved.lastLevel, saved.coin, saved.exp));
             Assert.Equal(1, saved.PlayerSkills.Find(s => s.Id == Skills.Volley).Level);
+            foreach (var broken in new[] { "", "{\"lastLevel\":1,\"coin\":22" })
+            {
+                File.WriteAllText(Path.Combine(SaveDir, "SaveData"), broken);
+                var read = (Save)Call(typeof(Save), "Init");
+                Assert.Equal((0, 27), (read.lastLevel, read.PlayerSkills.Count));
+            }
             var path = Application.persistentDataPath;
             Application.persistentDataPath = Path.Combine(path, "elsewhere");
             Assert.False(PlayerPrefs.HasKey(Save.AchiveKeyPrefix + Achievement.Kill100Enemy));

@@ -265,6 +265,14 @@ namespace Tests
             Assert.Equal(new[] { nums[3], nums[0], special[4] }, Spell("Druid30").Select(r => r.sprite));
             Assert.Equal(new[] { nums[4], nums[2] }, Spell("42").Select(r => r.sprite));
             Assert.Empty(Spell("Ignore 9"));
+
+            var once = pool.GetFreeObject("12345", Color.white, 30);
+            pool.ReturnObject(once);
+            var unused = once.GetComponentsInChildren<SpriteRenderer>(true).Skip(1).Select(r => r.transform.localPosition).ToList();
+            while (pool.GetFreeObject("7", Color.white, 30) != once) { }
+            var letters = once.GetComponentsInChildren<SpriteRenderer>();
+            Assert.Equal(-0.11f, letters[0].transform.localPosition.x, 3);
+            Assert.Equal(unused, letters.Skip(1).Select(r => r.transform.localPosition));
             AssertNoExceptions();
         }
 

@@ -155,6 +155,7 @@ public class GoogleAdMobManager : MonoBehaviour {
 
 	private void OnInterstisialsClosed() {
 		IsInterstisialsAdOpen = false;
+		IsInterstisialsAdReady = false;
 		AndroidAdMobController.Instance.LoadInterstitialAd();
 	}
 }

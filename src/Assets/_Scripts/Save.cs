@@ -219,7 +219,14 @@ namespace Assets._Scripts
             using (var fileStream = new FileStream(path, FileMode.Open))
             {
                 var sr = new StreamReader(fileStream);
-                return JsonUtility.FromJson<Save>(sr.ReadToEnd());
+                try
+                {
+                    return JsonUtility.FromJson<Save>(sr.ReadToEnd()) ?? new Save();
+                }
+                catch (System.Exception)
+                {
+                    return new Save();
+                }
             }
         }
 
@@ -229,12 +236,18 @@ namespace Assets._Scripts
             _gameTimeTmp = Time.time;
             var path = string.Format("{0}/{1}", Application.persistentDataPath, FileName);
             var jsonString = JsonUtility.ToJson(this);
-            using (var fileStream = new FileStream(path, FileMode.Create))
+            var tmpPath = path + ".tmp";
+            using (var fileStream = new FileStream(tmpPath, FileMode.Create))
             {
                 var sw = new StreamWriter(fileStream);
                 sw.Write(jsonString);
                 sw.Flush();
+                fileStream.Flush(true);
             }
+            if (File.Exists(path))
+                File.Replace(tmpPath, path, null);
+            else
+                File.Move(tmpPath, path);
         }
     }
 }

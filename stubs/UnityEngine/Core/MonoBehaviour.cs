@@ -168,7 +168,7 @@ namespace UnityEngine
         }
     }
 
-    public sealed class WWW
+    public sealed class WWW : IDisposable
     {
         private static readonly HttpClient _http = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
         private volatile bool _isDone;
@@ -192,5 +192,7 @@ namespace UnityEngine
         public string text { get; private set; } = "";
         public string error { get; private set; }
         public bool isDone => _isDone;
+
+        public void Dispose() { }
     }
 }

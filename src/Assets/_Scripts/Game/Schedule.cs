@@ -80,6 +80,7 @@ namespace Assets._Scripts.Game
 
 		    foreach (var pair in _schedule.ToList())
 		    {
+			    if (!_schedule.ContainsKey(pair.Key)) continue;
 			    if (pair.Key.Delta < 0)
 			    {
 				    if (_time >= pair.Key.Delay)

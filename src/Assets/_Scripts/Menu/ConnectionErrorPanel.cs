@@ -40,7 +40,7 @@ namespace Assets._Scripts.Menu
 
         IEnumerator CheckConnect()
         {
-            var www = new WWW(GetComponent<MenuController>().VersionUrl);
+            using var www = new WWW(GetComponent<MenuController>().VersionUrl);
             yield return www;
             if (www.error != null)
                 StartCoroutine(CheckConnect());

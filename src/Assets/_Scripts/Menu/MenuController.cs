@@ -89,7 +89,7 @@ namespace Assets._Scripts.Menu
 
         private IEnumerator CheckVersion()
         {
-            var www = new WWW(VersionUrl);
+            using var www = new WWW(VersionUrl);
             yield return www;
             if (www.error != null)
                 GetComponent<ConnectionErrorPanel>().Show();

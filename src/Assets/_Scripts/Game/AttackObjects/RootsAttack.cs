@@ -21,12 +21,11 @@ namespace Assets._Scripts.Game.AttackObjects
         {
             transform.position = position;
             var enemies = GetEnamyInArray();
-            
-            if (enemies == null || enemies.Length == 0) return;
-
             var rootsSkills = GameData.Instance.GetSkillParams(Skills.Roots);
             Schedule.Registrate(rootsSkills[0], new Action(Hide));
             
+            if (enemies == null || enemies.Length == 0) return;
+
             foreach (var enemy in enemies)
             {
                 var root = GetFreeObject();

@@ -74,7 +74,7 @@ namespace Assets._Scripts.Game
             }
             else if (text.StartsWith("+Gold"))
             {
-                SetLeter(free, letters, SpecialSprites[0], color, index, space);
+                SetLeter(free, letters, SpecialSprites[2], color, index, space);
                 text = text.Remove(0, "+Gold".Length);
                 ++index;
             }
@@ -109,10 +109,10 @@ namespace Assets._Scripts.Game
                 ++index;
             }
             if (additional != null)
-                SetLeter(free, letters, additional, color, index, space);
+                SetLeter(free, letters, additional, color, index++, space);
 
-            float section = (letters[letters.Count - 1].bounds.max.x - letters[0].bounds.min.x) / 2;
-            foreach (SpriteRenderer spriteRenderer in letters)
+            float section = (letters[index - 1].bounds.max.x - letters[0].bounds.min.x) / 2;
+            foreach (SpriteRenderer spriteRenderer in letters.GetRange(0, index))
                 spriteRenderer.transform.position -= new Vector3(section, 0);
 
             free.localScale = new Vector3(.7f, .7f);

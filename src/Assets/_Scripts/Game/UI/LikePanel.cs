@@ -37,6 +37,7 @@ namespace Assets._Scripts.Game.UI
 
         public void Hide()
         {
+            Circle.transform.DOKill();
             Panel.gameObject.SetActive(false);
         }
 

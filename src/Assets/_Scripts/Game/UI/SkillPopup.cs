@@ -158,7 +158,7 @@ namespace Assets._Scripts.Game.UI
 
                 if (id >= 5 && id % 3 == 0)
                 {
-                    SkillUp += () => _skill;
+                    SkillUp = () => _skill;
                 }
 
                 var pool = GetComponent<ClickEffectPool>();

@@ -60,7 +60,7 @@ namespace Assets._Scripts.Game
 	        get { return _target; }
 	        set
 	        {
-	            if (_skills != null && _skills.Count > 0 && _skills.Peek() == Skills.Volley)
+	            if (!_skill.HasValue && _skills != null && _skills.Count > 0 && _skills.Peek() == Skills.Volley)
 	            {
 	                value = -(Vector2) transform.position;
 	            }
@@ -245,7 +245,10 @@ namespace Assets._Scripts.Game
 	                        }
 	                        GameController.Instance.Schedule.Registrate(0.05f, (Action) (() =>
 	                        {
+                                var armed = _skill;
+                                _skill = null;
                                 Target = _privTarget;
+                                _skill = armed;
 	                        }));
 
                             return;
@@ -394,7 +397,10 @@ namespace Assets._Scripts.Game
                 if (_skills.Peek() == Skills.Volley)
                 {
                     _privTarget = Target;
+                    var armed = _skill;
+                    _skill = null;
                     Target = -(Vector2)transform.position;
+                    _skill = armed;
                 }
                 return null;
             }

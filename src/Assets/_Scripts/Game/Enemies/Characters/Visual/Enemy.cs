@@ -216,7 +216,7 @@ namespace Assets._Scripts.Game.Enemies
                                  ? Player.HpSteal / 100f * Player.Instance.Stats.AttackForce
                                  : 0);
                     dmg += arrow.BurnMark;
-                    if (arrow.Id >= 0 && Stats.Hp == DefaultStats.Hp &&  dmg + hpDmg >= DefaultStats.Hp)
+                    if (arrow.Id >= 0 && Stats.Hp == DefaultStats.Hp &&  dmg >= DefaultStats.Hp)
                         AchievementPanel.KillAnyEnemy = true;
                 }
                 GetArrowDamage((int)dmg, arrow != null && arrow.Id == -1, format);

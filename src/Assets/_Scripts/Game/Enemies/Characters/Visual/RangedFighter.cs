@@ -16,6 +16,7 @@ namespace Assets._Scripts.Game.Enemies
         public Transform AttackPosition;
         private static List<AttackObject> _allObjects;
         private static List<AttackObject> _inUseObjects;
+        private static Dictionary<AttackObject, RangedFighter> _shooters;
         public List<AttackObject> AllObjects
         {
             get => _allObjects;
@@ -49,6 +50,7 @@ namespace Assets._Scripts.Game.Enemies
                                             {
                                                 _allObjects = new List<AttackObject>();
                                                 _inUseObjects = new List<AttackObject>();
+                                                _shooters = new Dictionary<AttackObject, RangedFighter>();
                                             }
                                         };
             SceneManager.sceneUnloaded += scene =>
@@ -57,6 +59,7 @@ namespace Assets._Scripts.Game.Enemies
                                               {
                                                   _allObjects = null;
                                                   _inUseObjects = null;
+                                                  _shooters = null;
                                               }
                                           };
         }
@@ -107,7 +110,8 @@ namespace Assets._Scripts.Game.Enemies
             @object.OnComplete += () =>
                                   {
                                       Player.Instance.GetDamage((int) @object.Stats.Force, "Arrow");
-                                      GetDamage((int) (Player.Thornmail * DefaultStats.Hp), "Ignore {0}|#FD7B11|40");
+                                      var shooter = _shooters[@object];
+                                      shooter.GetDamage((int) (Player.Thornmail * shooter.DefaultStats.Hp), "Ignore {0}|#FD7B11|40");
                                   };
         }
         public void RemoveObject(AttackObject @object)
@@ -127,6 +131,8 @@ namespace Assets._Scripts.Game.Enemies
                 AddObject(free);
             }
             InUseObjects.Add(free);
+            _shooters[free] = this;
+            free.Stats.Force = Stats.AttackForce;
             free.transform.position = AttackPosition.position;
             free.Restore();
             return free;

@@ -31,7 +31,7 @@ namespace Assets._Scripts.Game.Enemies
         }
         public override bool GetDamage(int damage, string description = "")
         {
-            if (_isHide) return true;
+            if (_isHide) return false;
             return base.GetDamage(damage, description);
         }
         protected override void OnTriggerEnter2D(Collider2D collision)

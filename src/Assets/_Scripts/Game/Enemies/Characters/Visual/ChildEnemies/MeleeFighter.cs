@@ -19,7 +19,7 @@ namespace Assets._Scripts.Game.Enemies
                         {
                             if (!CanAttack) return;
                             Player.Instance.GetDamage(Random.Range(Mathf.FloorToInt(Stats.AttackForce),
-                                                                   Mathf.RoundToInt(Stats.AttackForce)), string.Empty);
+                                                                   Mathf.RoundToInt(Stats.AttackForce) + 1), string.Empty);
                             GetDamage((int) (Player.Thornmail * DefaultStats.Hp), "Ignore {0}|#FD7B11|40");
                         };
             base.Init(onDeath, onAttack);
