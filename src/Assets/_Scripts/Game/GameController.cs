@@ -167,13 +167,13 @@ namespace Assets._Scripts.Game
         private void OnApplicationFocus(bool focus)
         {
             if (focus)
-                Feature.Invoke(null, new Action(CameraScaler.Init));
+                Feature.Invoke(null, CameraScaler.Init);
         }
 
         private void OnApplicationPause(bool pause)
         {
             if (!pause)
-                Feature.Invoke(null, new Action(CameraScaler.Init));
+                Feature.Invoke(null, CameraScaler.Init);
         }
 
         protected void GameCompleat(bool isWin)
@@ -206,14 +206,14 @@ namespace Assets._Scripts.Game
         protected override void GameCompleat()
         {
             MusicSources[0].enabled = false;
-            Feature.Invoke(null, new Action(() => GameEnable(false)));
-            Feature.Invoke(0.1f, new Action(() =>
+            Feature.Invoke(null, () => GameEnable(false));
+            Feature.Invoke(0.1f, () =>
             {
                 GameEnable(false);
                 Schedule.enabled = false;
                 WaveController.StopAllCoroutines();
                 WaveController.enabled = false;
-            }));
+            });
         }
 
         private bool _isPause;

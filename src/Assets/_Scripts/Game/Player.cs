@@ -405,12 +405,11 @@ namespace Assets._Scripts.Game
                 return null;
             }
 
-                var res = skill == _skill;
-	        if (!res)
+	        if (skill != _skill)
 	        {
-	            var skill1 = _skill;
+	            var previous = _skill;
 	            _skill = skill;
-                return skill1;
+                return previous;
 	        }
 	        _skill = null;
 	        return skill;

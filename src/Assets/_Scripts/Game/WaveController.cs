@@ -84,7 +84,7 @@ namespace Assets._Scripts.Game
             EnemyPool.OnReturn += enemy =>
             {
                 _deathCount++;
-                GameController.Instance.GameUi.SetWaveProgress(_waveIndex - 1, (float)_deathCount / (float)_sum);
+                GameController.Instance.GameUi.SetWaveProgress(_waveIndex - 1, (float)_deathCount / _sum);
                 DeathEnemies.Add(new DeathEnemy
                 {
                     ClearTime = GameController.Instance.Schedule.Time + HoldDeathTime,

@@ -109,29 +109,27 @@ namespace Assets._Scripts.Game.AttackObjects
             {
                 foreach (var enemy in killedAsDamage)
                 {
+                    void Post(Enemy enemy1)
                     {
-                        void Post(Enemy enemy1)
+                        var effect = GetFreeObject();
+                        effect.transform.position = enemy1.transform.position;
+                        effect.Play();
+
+                        var bounds = new Bounds(enemy1.transform.position,
+                            new Vector3(CollateralDamageRange, CollateralDamageRange));
+
+                        var enems = WaveController.Instance.EnemyPool.InUseObjects
+                                .Where(en => bounds.Contains(en.transform.position) && en.Stats.Hp > 0);
+
+                        foreach (var enem in enems)
                         {
-                            var effect = GetFreeObject();
-                            effect.transform.position = enemy1.transform.position;
-                            effect.Play();
-
-                            var bounds = new Bounds(enemy1.transform.position,
-                                new Vector3(CollateralDamageRange, CollateralDamageRange));
-
-                            var enems = WaveController.Instance.EnemyPool.InUseObjects
-                                    .Where(en => bounds.Contains(en.transform.position) && en.Stats.Hp > 0);
-
-                            foreach (var enem in enems)
-                            {
-                                if (enem.GetDamage((int) collateralDamage[0], AditiveFormat))
-                                    Menu.AchievementPanel.RegistrateDeath(enem.Class);
-                            }
+                            if (enem.GetDamage((int) collateralDamage[0], AditiveFormat))
+                                Menu.AchievementPanel.RegistrateDeath(enem.Class);
                         }
-
-                        enemy.RegistrateEffect(0.3f, Post);
                     }
-                };
+
+                    enemy.RegistrateEffect(0.3f, Post);
+                }
             }
         }
 

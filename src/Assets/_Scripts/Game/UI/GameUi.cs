@@ -283,9 +283,8 @@ namespace Assets._Scripts.Game.UI
         {
             MenuPanel.gameObject.SetActive(true);
             ShowPanel(MenuPanel);
-            foreach (var item in MenuBtnsLeft)
+            foreach (var rect in MenuBtnsLeft)
             {
-                var rect = item;
                 rect.anchoredPosition = new Vector2(-1300f, rect.anchoredPosition.y);
                 rect.DOAnchorPosX(50, Speed)
                    .OnComplete(() =>
@@ -293,9 +292,8 @@ namespace Assets._Scripts.Game.UI
                        rect.DOAnchorPosX(0, Speed/3);
                    });
             }
-            foreach (var item in MenuBtnsRight)
+            foreach (var rect in MenuBtnsRight)
             {
-                var rect = item;
                 rect.anchoredPosition = new Vector2(1300f, rect.anchoredPosition.y);
                 rect.DOAnchorPosX(-50, Speed)
                    .OnComplete(() =>

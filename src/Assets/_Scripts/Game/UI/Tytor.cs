@@ -284,7 +284,7 @@ namespace Assets._Scripts.Game.UI
             Arrow.transform.DOKill();
             Arrow.enabled = true;
             Arrow.transform.position = array.position + Arrow.sprite.bounds.extents + Vector3.one;
-            Feature.Invoke((object)null, () => Arrow.transform.DOMove(
+            Feature.Invoke(null, () => Arrow.transform.DOMove(
                 array.position + Arrow.sprite.bounds.extents + Vector3.one * 0.5f, 1).SetEase(Ease.Linear).SetLoops(-1, LoopType.Yoyo));
         }
 

@@ -286,7 +286,7 @@ namespace Assets._Scripts.Game.Enemies
         }
         protected override void OnAttack()
         {
-            if (((Vector2)(Target - (Vector2)transform.position)).sqrMagnitude > 0.5f) return;
+            if ((Target - (Vector2)transform.position).sqrMagnitude > 0.5f) return;
             base.OnAttack();
         }
         public Tweener DOFade(float endVelue, float duration)
