@@ -99,14 +99,14 @@ namespace Assets._Scripts.Game
             {
                 dict[_enemiesPrefabs[(int)state.EnemyId]] = 5;
             }
-            if (dict.ContainsKey(_enemiesPrefabs[13]))
+            if (dict.ContainsKey(_enemiesPrefabs[(int)EnemyClass.DruidSummoner]))
             {
-                if (!dict.ContainsKey(_enemiesPrefabs[7])) dict[_enemiesPrefabs[7]] = 5;
-                if (!dict.ContainsKey(_enemiesPrefabs[9])) dict[_enemiesPrefabs[9]] = 5;
+                if (!dict.ContainsKey(_enemiesPrefabs[(int)EnemyClass.Boar])) dict[_enemiesPrefabs[(int)EnemyClass.Boar]] = 5;
+                if (!dict.ContainsKey(_enemiesPrefabs[(int)EnemyClass.Werewolf])) dict[_enemiesPrefabs[(int)EnemyClass.Werewolf]] = 5;
             }
-            if (!dict.ContainsKey(_enemiesPrefabs[0]) && !(GameController.Instance.GameUi.Tytor.IsAreaAttackDone))
+            if (!dict.ContainsKey(_enemiesPrefabs[(int)EnemyClass.Wolf]) && !(GameController.Instance.GameUi.Tytor.IsAreaAttackDone))
             {
-                dict[_enemiesPrefabs[0]] = 1;
+                dict[_enemiesPrefabs[(int)EnemyClass.Wolf]] = 1;
             }
             EnemyPool.Init(dict);
         }

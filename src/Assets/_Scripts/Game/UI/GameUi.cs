@@ -182,7 +182,7 @@ namespace Assets._Scripts.Game.UI
 
         public void SkillCooldown(Skills skill)
         {
-            if (MenuController.LoadLevel > 0 && MenuController.LoadLevel < 3 && skill == 0)
+            if (MenuController.LoadLevel > 0 && MenuController.LoadLevel < 3 && skill == Skills.Volley)
                 villey_arrow_tutor.SetActive(false);
 
             Blicks[(int) skill/3].enabled = false;
@@ -214,7 +214,7 @@ namespace Assets._Scripts.Game.UI
             hider.DOFillAmount(0, cooldown)
                 .OnComplete(() =>
                 {
-                    if (MenuController.LoadLevel > 0 && MenuController.LoadLevel < 3 && skill == 0)
+                    if (MenuController.LoadLevel > 0 && MenuController.LoadLevel < 3 && skill == Skills.Volley)
                         villey_arrow_tutor.SetActive(true);
 
                     hider.enabled = false;
@@ -234,7 +234,7 @@ namespace Assets._Scripts.Game.UI
 
         public void SkillUpdate(Skills skill)
         {
-            if (MenuController.LoadLevel > 0 && MenuController.LoadLevel < 3 && skill == 0)
+            if (MenuController.LoadLevel > 0 && MenuController.LoadLevel < 3 && skill == Skills.Volley)
                 villey_arrow_tutor.SetActive(true);
 
             if ((int) skill % 3 != 0)

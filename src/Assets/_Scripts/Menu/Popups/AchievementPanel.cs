@@ -164,7 +164,7 @@ namespace Assets._Scripts.Menu
 			get => bool.Parse(PlayerPrefs.GetString(SavingPrefixKey + Achievement.KillAnyEnemy, false.ToString()));
 			set
 			{
-				if (_complateAchieves[11])
+				if (_complateAchieves[(int)Achievement.KillAnyEnemy])
 				{
 					return;
 				}
@@ -172,7 +172,7 @@ namespace Assets._Scripts.Menu
 				if (value)
 				{
 					PlayerPrefs.SetString(SavingPrefixKey + Achievement.KillAnyEnemy, value.ToString());
-					_complateAchieves[11] = value;
+					_complateAchieves[(int)Achievement.KillAnyEnemy] = value;
 					OnAchievement.Invoke(Achievement.KillAnyEnemy);
 				}
 			}
@@ -188,7 +188,7 @@ namespace Assets._Scripts.Menu
 			set
 			{
 				PlayerPrefs.SetInt(SavingPrefixKey + Achievement.Kill100Enemy, value);
-				if (_complateAchieves[4])
+				if (_complateAchieves[(int)Achievement.Kill100Enemy])
 				{
 					return;
 				}
@@ -199,7 +199,7 @@ namespace Assets._Scripts.Menu
 				}
 
 				OnAchievement.Invoke(Achievement.Kill100Enemy);
-				_complateAchieves[4] = true;
+				_complateAchieves[(int)Achievement.Kill100Enemy] = true;
 			}
 		}
 
@@ -209,7 +209,7 @@ namespace Assets._Scripts.Menu
 			set
 			{
 				PlayerPrefs.SetInt(SavingPrefixKey + Achievement.Kill200EnemiesWithMagic, value);
-				if (_complateAchieves[5])
+				if (_complateAchieves[(int)Achievement.Kill200EnemiesWithMagic])
 				{
 					return;
 				}
@@ -220,7 +220,7 @@ namespace Assets._Scripts.Menu
 				}
 
 				OnAchievement.Invoke(Achievement.Kill200EnemiesWithMagic);
-				_complateAchieves[5] = true;
+				_complateAchieves[(int)Achievement.Kill200EnemiesWithMagic] = true;
 			}
 		}
 
@@ -230,7 +230,7 @@ namespace Assets._Scripts.Menu
 			set
 			{
 				PlayerPrefs.SetInt(SavingPrefixKey + Achievement.Kill200Golems, value);
-				if (_complateAchieves[6])
+				if (_complateAchieves[(int)Achievement.Kill200Golems])
 				{
 					return;
 				}
@@ -241,7 +241,7 @@ namespace Assets._Scripts.Menu
 				}
 
 				OnAchievement.Invoke(Achievement.Kill200Golems);
-				_complateAchieves[6] = true;
+				_complateAchieves[(int)Achievement.Kill200Golems] = true;
 			}
 		}
 
@@ -251,7 +251,7 @@ namespace Assets._Scripts.Menu
 			set
 			{
 				PlayerPrefs.SetInt(SavingPrefixKey + Achievement.Kill200Mages, value);
-				if (_complateAchieves[7])
+				if (_complateAchieves[(int)Achievement.Kill200Mages])
 				{
 					return;
 				}
@@ -262,7 +262,7 @@ namespace Assets._Scripts.Menu
 				}
 
 				OnAchievement.Invoke(Achievement.Kill200Mages);
-				_complateAchieves[7] = true;
+				_complateAchieves[(int)Achievement.Kill200Mages] = true;
 			}
 		}
 
@@ -272,7 +272,7 @@ namespace Assets._Scripts.Menu
 			set
 			{
 				PlayerPrefs.SetInt(SavingPrefixKey + Achievement.Kill200Necromancers, value);
-				if (_complateAchieves[8])
+				if (_complateAchieves[(int)Achievement.Kill200Necromancers])
 				{
 					return;
 				}
@@ -283,7 +283,7 @@ namespace Assets._Scripts.Menu
 				}
 
 				OnAchievement.Invoke(Achievement.Kill200Necromancers);
-				_complateAchieves[8] = true;
+				_complateAchieves[(int)Achievement.Kill200Necromancers] = true;
 			}
 		}
 
@@ -293,7 +293,7 @@ namespace Assets._Scripts.Menu
 			set
 			{
 				PlayerPrefs.SetInt(SavingPrefixKey + Achievement.Kill500OpponentsFizSkill, value);
-				if (_complateAchieves[9])
+				if (_complateAchieves[(int)Achievement.Kill500OpponentsFizSkill])
 				{
 					return;
 				}
@@ -304,7 +304,7 @@ namespace Assets._Scripts.Menu
 				}
 
 				OnAchievement.Invoke(Achievement.Kill500OpponentsFizSkill);
-				_complateAchieves[9] = true;
+				_complateAchieves[(int)Achievement.Kill500OpponentsFizSkill] = true;
 			}
 		}
 
@@ -314,7 +314,7 @@ namespace Assets._Scripts.Menu
 			set
 			{
 				PlayerPrefs.SetInt(SavingPrefixKey + Achievement.Kill1000EnemiesWithArrows, value);
-				if (_complateAchieves[10])
+				if (_complateAchieves[(int)Achievement.Kill1000EnemiesWithArrows])
 				{
 					return;
 				}
@@ -325,7 +325,7 @@ namespace Assets._Scripts.Menu
 				}
 
 				OnAchievement.Invoke(Achievement.Kill1000EnemiesWithArrows);
-				_complateAchieves[10] = true;
+				_complateAchieves[(int)Achievement.Kill1000EnemiesWithArrows] = true;
 			}
 		}
 
@@ -360,27 +360,27 @@ namespace Assets._Scripts.Menu
 				}
 			}
 
-			if (!_complateAchieves[1] && Complete10Missions)
+			if (!_complateAchieves[(int)Achievement.Complete10Missions] && Complete10Missions)
 			{
-				_complateAchieves[1] = true;
+				_complateAchieves[(int)Achievement.Complete10Missions] = true;
 				OnAchievement.Invoke(Achievement.Complete10Missions);
 			}
 
-			if (!_complateAchieves[2] && CompleteAllMissions)
+			if (!_complateAchieves[(int)Achievement.CompleteAllMissions] && CompleteAllMissions)
 			{
-				_complateAchieves[2] = true;
+				_complateAchieves[(int)Achievement.CompleteAllMissions] = true;
 				OnAchievement.Invoke(Achievement.CompleteAllMissions);
 			}
 
-			if (!_complateAchieves[3] && InTheGame5Hours)
+			if (!_complateAchieves[(int)Achievement.InTheGame5Hours] && InTheGame5Hours)
 			{
-				_complateAchieves[3] = true;
+				_complateAchieves[(int)Achievement.InTheGame5Hours] = true;
 				OnAchievement.Invoke(Achievement.InTheGame5Hours);
 			}
 
-			if (!_complateAchieves[0] && AllSkillsToMaximum)
+			if (!_complateAchieves[(int)Achievement.AllSkillsToMaximum] && AllSkillsToMaximum)
 			{
-				_complateAchieves[0] = true;
+				_complateAchieves[(int)Achievement.AllSkillsToMaximum] = true;
 				OnAchievement.Invoke(Achievement.AllSkillsToMaximum);
 			}
 
