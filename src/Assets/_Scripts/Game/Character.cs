@@ -36,7 +36,7 @@ namespace Assets._Scripts.Game
         [SerializeField] protected Collider2D Collider;
         [SerializeField] protected Rigidbody2D Rigidbody;
 
-        public Dictionary<SpriteRenderer, int> Ints;
+        public Dictionary<SpriteRenderer, int> SortingOrders;
 
         public float MinX = -1;
         public float MaxX = 1f;
@@ -207,14 +207,14 @@ namespace Assets._Scripts.Game
             if (other == null)
                 return false;
 
-            var otherTransform = other.transform.position;
-            return otherTransform.y.Equals(transform.position.y) || this == other;
+            var otherPosition = other.transform.position;
+            return otherPosition.y.Equals(transform.position.y) || this == other;
         }
 
         public int CompareTo(Character other)
         {
-            var otherTransform = other.transform.position;
-            return otherTransform.y.CompareTo(transform.position.y);
+            var otherPosition = other.transform.position;
+            return otherPosition.y.CompareTo(transform.position.y);
         }
 
         public int Compare(Character x, Character y)

@@ -243,14 +243,14 @@ namespace Assets._Scripts.Game
             }
         }
 
-        public override void GameEnable(bool b)
+        public override void GameEnable(bool enable)
         {
-            if (b)
+            if (enable)
                 GameUi.Restore();
             else
                 GameUi.Pause();
 
-            TytorPause = !b;
+            TytorPause = !enable;
         }
 
         private void FixedUpdate()

@@ -154,10 +154,10 @@ namespace Assets._Scripts.Game
         {
             #region Renderers
             SpriteRenderer[] r = GetComponentsInChildren<SpriteRenderer>(true);
-            Ints = new Dictionary<SpriteRenderer, int>();
+            SortingOrders = new Dictionary<SpriteRenderer, int>();
             foreach (SpriteRenderer renderer in r)
             {
-                Ints.Add(renderer, renderer.sortingOrder);
+                SortingOrders.Add(renderer, renderer.sortingOrder);
             }
             #endregion
 
@@ -327,10 +327,10 @@ namespace Assets._Scripts.Game
 	    {
 	        if (Input.GetMouseButton(0) && !_isDisable)
 	        {
-                var ray = Camera.main.ScreenToWorldPoint(Input.mousePosition);
-	            if (ray.y > GameController.Instance.BlockPos.transform.position.y)
+                var point = Camera.main.ScreenToWorldPoint(Input.mousePosition);
+	            if (point.y > GameController.Instance.BlockPos.transform.position.y)
 	            {
-                    Target = ray - transform.position;
+                    Target = point - transform.position;
 	            }
 	        }
 

@@ -23,6 +23,6 @@ namespace Assets._Scripts.All.Abstract
         protected abstract void SelectebleInit();
         protected abstract void GameStart();
         protected abstract void GameCompleat();
-        public abstract void GameEnable(bool b);
+        public abstract void GameEnable(bool enable);
     }
 }

@@ -25,26 +25,26 @@ namespace Assets._Scripts.Game.AttackObjects
                 return;
 
             System.Action post = null;
-            var elements = GameData.Instance.GetSkillParams(Skills.Curse);
+            var curse = GameData.Instance.GetSkillParams(Skills.Curse);
             var poison = GameData.Instance.GetSkillParams(Skills.Poison);
             var weaknes = GameData.Instance.GetSkillParams(Skills.Weakness);
 
             foreach (var enemy in enemies)
             {
-                enemy.Stats.Speed *= (elements[0] / 100);
+                enemy.Stats.Speed *= (curse[0] / 100);
 
                 enemy.Stop();
                 enemy.Move();
-                enemy.RegistrateEffect(elements[1], enemy1 =>
+                enemy.RegistrateEffect(curse[1], en =>
                 {
-                    enemy1.Stats.Speed = enemy1.DefaultStats.Speed;
+                    en.Stats.Speed = en.DefaultStats.Speed;
 
-                    enemy1.Stop();
-                    enemy1.Move();
+                    en.Stop();
+                    en.Move();
                 });
             }
 
-            Schedule.Registrate(elements[1], post);
+            Schedule.Registrate(curse[1], post);
 
             if (poison[0] > 0)
             {

@@ -76,7 +76,7 @@ namespace Assets._Scripts.Game.AttackObjects
                 return;
 
             var killedAsDamage = new List<Enemy>();
-            var killedAsCorrupt = new List<Enemy>();
+            var overcharged = new List<Enemy>();
 
             foreach (var enemy in enemies)
             {
@@ -91,11 +91,11 @@ namespace Assets._Scripts.Game.AttackObjects
             {
                 var bounds = new Bounds(Area.bounds.center, Area.bounds.size + new Vector3(OverchargeRange, OverchargeRange));
 
-                killedAsCorrupt = WaveController.Instance.EnemyPool.InUseObjects
+                overcharged = WaveController.Instance.EnemyPool.InUseObjects
                     .Where(enemy => bounds.Contains(enemy.transform.position))
                     .ToList();
 
-                foreach (var enemy in killedAsCorrupt)
+                foreach (var enemy in overcharged)
                 {
                     if (enemy.GetDamage((int)overcharge[1], AditiveFormat))
                     {
@@ -109,26 +109,26 @@ namespace Assets._Scripts.Game.AttackObjects
             {
                 foreach (var enemy in killedAsDamage)
                 {
-                    void Post(Enemy enemy1)
+                    void HitNearby(Enemy killed)
                     {
                         var effect = GetFreeObject();
-                        effect.transform.position = enemy1.transform.position;
+                        effect.transform.position = killed.transform.position;
                         effect.Play();
 
-                        var bounds = new Bounds(enemy1.transform.position,
+                        var bounds = new Bounds(killed.transform.position,
                             new Vector3(CollateralDamageRange, CollateralDamageRange));
 
-                        var enems = WaveController.Instance.EnemyPool.InUseObjects
+                        var nearby = WaveController.Instance.EnemyPool.InUseObjects
                                 .Where(en => bounds.Contains(en.transform.position) && en.Stats.Hp > 0);
 
-                        foreach (var enem in enems)
+                        foreach (var other in nearby)
                         {
-                            if (enem.GetDamage((int) collateralDamage[0], AditiveFormat))
-                                Menu.AchievementPanel.RegistrateDeath(enem.Class);
+                            if (other.GetDamage((int) collateralDamage[0], AditiveFormat))
+                                Menu.AchievementPanel.RegistrateDeath(other.Class);
                         }
                     }
 
-                    enemy.RegistrateEffect(0.3f, Post);
+                    enemy.RegistrateEffect(0.3f, HitNearby);
                 }
             }
         }

@@ -38,7 +38,7 @@ namespace Assets._Scripts.Game.AttackObjects
                 if (enemy.GetDamage((int) rootsSkills[1], AditiveFormat)) AchievementPanel.RegistrateDeath(enemy.Class, false, false, true);
             }
 
-            void Destroy()
+            void Release()
             {
                 foreach (var enemy in enemies)
                 {
@@ -47,7 +47,7 @@ namespace Assets._Scripts.Game.AttackObjects
                 }
             }
 
-            Schedule.Registrate(rootsSkills[0], new Action(Destroy));
+            Schedule.Registrate(rootsSkills[0], new Action(Release));
         }
 
         public override void Pause()

@@ -46,7 +46,7 @@ namespace Assets._Scripts.Game.AttackObjects
                 Area[2].transform.localPosition = new Vector3(Area[2].bounds.extents.x, 0);
             }
 
-            void Destroy()
+            void Strike()
             {
                 var enemies = GetEnamyInArray();
                 if (enemies == null || enemies.Length == 0) return;
@@ -57,7 +57,7 @@ namespace Assets._Scripts.Game.AttackObjects
                 }
             }
 
-            Schedule.Registrate(spikeTrap[1], TrapDeltaTime, new Action(Destroy));
+            Schedule.Registrate(spikeTrap[1], TrapDeltaTime, new Action(Strike));
         }
 
         protected override Enemy[] GetEnamyInArray()

@@ -17,7 +17,7 @@ namespace Assets._Scripts.Game.AttackObjects
             Schedule.Registrate(thunderstorm[0], new Action(Hide));
             ThunderstormEffect.Play(true);
 
-            void Destroy()
+            void Strike()
             {
                 Camera.main.GetComponent<CameraShake>().Shake();
                 if (Save.Instance.IsVibro) Handheld.Vibrate();
@@ -32,7 +32,7 @@ namespace Assets._Scripts.Game.AttackObjects
                 }
             }
 
-            Schedule.Registrate(thunderstorm[0], thunderstorm[2], new Action(Destroy));
+            Schedule.Registrate(thunderstorm[0], thunderstorm[2], new Action(Strike));
         }
 
         public override void Pause()

@@ -81,13 +81,13 @@ namespace Assets._Scripts.Game.UI
             HederText.text = string.Format("SKILLS/{0}lvl", lvl);
         }
 
-        private int ad;
+        private int _showCount;
         public void Show()
         {
-            ad++;
-            if (ad == 2)
+            _showCount++;
+            if (_showCount == 2)
             {
-                ad = 0;
+                _showCount = 0;
                 Invoke("AdWait", 0.5f);
             }
             this.ResetButton.interactable = Save.Instance.PlayerSkills.Sum(skill => skill.Level) > 1;

@@ -47,12 +47,12 @@ namespace Assets._Scripts.Game.UI
             (this as IPanel).Show();
         }
 
-        private void SetData(Skills skills, bool atOten = true)
+        private void SetData(Skills skills, bool immediately = true)
         {
             SetPts(Save.Instance.Pts);
             var currentSkill = GameData.Instance.GetSkill(skills) ?? GameData.Instance.GetSkill(skills, 1);
             bool isOpen = SetHeder(currentSkill);
-            if (atOten)
+            if (immediately)
             {
                 ArrowImage.enabled = FeatureStateText.enabled = isOpen;
                 CurrentStateText.rectTransform.anchoredPosition = new Vector2(isOpen ? _startX : 0,

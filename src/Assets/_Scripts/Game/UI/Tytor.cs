@@ -113,9 +113,9 @@ namespace Assets._Scripts.Game.UI
                 image.enabled = false;
             }
 
-            foreach (var image1 in LightAreas)
+            foreach (var image in LightAreas)
             {
-                image1.enabled = false;
+                image.enabled = false;
             }
 
             ResetInfo.SetActive(false);
@@ -148,9 +148,9 @@ namespace Assets._Scripts.Game.UI
                 EnableArray(Areas[6]);
                 ShowArea(Areas[6]);
                 ShowArrow(Areas[6].transform);
-                var aevent = Areas[6].GetComponent<AreaEvent>();
-                aevent.ClickedEvent.RemoveAllListeners();
-                aevent.ClickedEvent.AddListener(() =>
+                var areaEvent = Areas[6].GetComponent<AreaEvent>();
+                areaEvent.ClickedEvent.RemoveAllListeners();
+                areaEvent.ClickedEvent.AddListener(() =>
                 {
                     Circle.enabled = true;
                     Circle.DOFade(1, 0.3f);
@@ -171,8 +171,8 @@ namespace Assets._Scripts.Game.UI
         public void ShowNextLevel()
         {
             Areas[10].transform.position = MenuController.Instance.MenuUi.Elements[Save.Instance.LastLevel].transform.position + new Vector3(0,0.6f);
-            var aevent = Areas[10].GetComponent<AreaEvent>();
-            aevent.ClickedEvent.AddListener(() =>
+            var areaEvent = Areas[10].GetComponent<AreaEvent>();
+            areaEvent.ClickedEvent.AddListener(() =>
             {
                 MenuController.Instance.MenuUi.Elements[Save.Instance.LastLevel].OnPointerClick(null);
             });
@@ -251,7 +251,7 @@ namespace Assets._Scripts.Game.UI
             Image image = null; 
             foreach (var raycastResult in hitObjects)
             {
-                image = Areas.FirstOrDefault(image1 => image1.enabled && image1.gameObject == raycastResult.gameObject);
+                image = Areas.FirstOrDefault(area => area.enabled && area.gameObject == raycastResult.gameObject);
                 if (image != null)
                 {
                     break;
@@ -259,8 +259,8 @@ namespace Assets._Scripts.Game.UI
             }
             if (image != null)
             {
-                var aevent = image.GetComponent<AreaEvent>();
-                if (aevent) aevent.ClickedEvent.Invoke();
+                var areaEvent = image.GetComponent<AreaEvent>();
+                if (areaEvent) areaEvent.ClickedEvent.Invoke();
             }
         }
 
@@ -279,13 +279,13 @@ namespace Assets._Scripts.Game.UI
             Player.Instance.Target = Areas[7].transform.position - Player.Instance.transform.position;
         }
 
-        public void ShowArrow(Transform array)
+        public void ShowArrow(Transform target)
         {
             Arrow.transform.DOKill();
             Arrow.enabled = true;
-            Arrow.transform.position = array.position + Arrow.sprite.bounds.extents + Vector3.one;
+            Arrow.transform.position = target.position + Arrow.sprite.bounds.extents + Vector3.one;
             Feature.Invoke(null, () => Arrow.transform.DOMove(
-                array.position + Arrow.sprite.bounds.extents + Vector3.one * 0.5f, 1).SetEase(Ease.Linear).SetLoops(-1, LoopType.Yoyo));
+                target.position + Arrow.sprite.bounds.extents + Vector3.one * 0.5f, 1).SetEase(Ease.Linear).SetLoops(-1, LoopType.Yoyo));
         }
 
         public void HideArrow()

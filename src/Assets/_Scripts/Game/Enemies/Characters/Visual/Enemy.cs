@@ -125,8 +125,8 @@ namespace Assets._Scripts.Game.Enemies
         protected virtual void Awake()
         {
             var spriteRenderers = GetComponentsInChildren<SpriteRenderer>(true);
-            Ints = new Dictionary<SpriteRenderer, int>();
-            foreach (var item in spriteRenderers) Ints.Add(item, item.sortingOrder);
+            SortingOrders = new Dictionary<SpriteRenderer, int>();
+            foreach (var item in spriteRenderers) SortingOrders.Add(item, item.sortingOrder);
             _startScale = Hp.localScale;
             Stats.OnHpChange += SetHp;
         }
@@ -167,8 +167,8 @@ namespace Assets._Scripts.Game.Enemies
             if (string.IsNullOrEmpty(format)) ShowText(damage.ToString(), Color.white, 30);
             else
             {
-                var tmp = format.Split('|');
-                ShowText(string.Format(tmp[0], damage), Feature.HexToColor(tmp[1]), int.Parse(tmp[2]));
+                var parts = format.Split('|');
+                ShowText(string.Format(parts[0], damage), Feature.HexToColor(parts[1]), int.Parse(parts[2]));
             }
             if (Stats.Hp <= 0f)
             {
@@ -279,7 +279,7 @@ namespace Assets._Scripts.Game.Enemies
             var index = 0;
             foreach (var item in OrderList)
             {
-                foreach (var sprite in item.Ints)
+                foreach (var sprite in item.SortingOrders)
                     sprite.Key.sortingOrder = sprite.Value + index;
                 index += 50;
             }
@@ -292,7 +292,7 @@ namespace Assets._Scripts.Game.Enemies
         public Tweener DOFade(float endVelue, float duration)
         {
             Tweener tweener = null;
-            foreach (var key in Ints.Keys)
+            foreach (var key in SortingOrders.Keys)
                 tweener = key.DOFade(endVelue, duration);
             return tweener;
         }

@@ -65,8 +65,8 @@ namespace Assets._Scripts.Game.Enemies
             if (string.IsNullOrEmpty(format)) ShowText(damage.ToString(), Color.white, 30);
             else
             {
-                var tmp = format.Split('|');
-                ShowText(string.Format(tmp[0], damage), All.Feature.HexToColor(tmp[1]), int.Parse(tmp[2]));
+                var parts = format.Split('|');
+                ShowText(string.Format(parts[0], damage), All.Feature.HexToColor(parts[1]), int.Parse(parts[2]));
             }
             if (Stats.Hp <= 0f)
             {
