@@ -14,7 +14,7 @@ using GameController = Assets._Scripts.Game.GameController;
 
 namespace Tests
 {
-    // Jobs 7-17 of JOBS.md: the Game scene, entered from the menu.
+    // The Game scene, entered from the menu.
     public class BattleJobTests
     {
         private static GameController Game => GameController.Instance;

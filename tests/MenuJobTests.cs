@@ -13,7 +13,7 @@ using MenuController = Assets._Scripts.Menu.MenuController;
 
 namespace Tests
 {
-    // Jobs 1-6 of JOBS.md: the Menu scene.
+    // The Menu scene.
     public class MenuJobTests
     {
         private static string States() => string.Join(",", MenuController.Instance.MenuUi.Elements.Select(e => e.State));

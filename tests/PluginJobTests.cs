@@ -8,7 +8,7 @@ using GameController = Assets._Scripts.Game.GameController;
 
 namespace Tests
 {
-    // Jobs 18-21 of JOBS.md: the Android plugin managers and the editor helpers.
+    // The Android plugin managers and the editor helpers.
     public class PluginJobTests
     {
         private static int Shown() => Regex.Matches(Output, "AdMob: interstitial shows").Count;
